@@ -110,9 +110,7 @@ namespace Nameless.Libraries.Morrigan
         /// </summary>
         public bool OnlyChild
         {
-            // This checks the parent's siblings, not this node's; for a child of the root it is
-            // true because the root has none.
-            get { return (Type == NodeType.Root) || (parent.Siblings.Length == 1); }
+            get { return (Type == NodeType.Root) || (parent.Children.Length == 1); }
         }
 
         /// <summary>
@@ -240,9 +238,8 @@ namespace Nameless.Libraries.Morrigan
             bool retVal = false;
             for (int i = 0; i < Children.Length; i++)
             {
-                // Children match on Data.Content with reference equality on object, so boxed
-                // values or equal strings built apart do not match.
-                if (this[i].Data.Content == item.Data.Content)
+                // Children match on Data.Content by value, so boxed values and equal strings match.
+                if (Equals(this[i].Data.Content, item.Data.Content))
                 {
                     retVal = true;
                     break;
@@ -283,7 +280,7 @@ namespace Nameless.Libraries.Morrigan
                     for (int i = 0; i < Children.Length; i++)
                     {
                         // Every child whose content matches is dropped, not only the first.
-                        if (item.Data.Content != Children[i].Data.Content)
+                        if (!Equals(item.Data.Content, Children[i].Data.Content))
                         {
                             newChildren[j - 1] = Children[i];
                             // Remaining children are renumbered from 1 in their new order.

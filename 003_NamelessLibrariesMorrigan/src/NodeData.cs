@@ -48,8 +48,7 @@ namespace Nameless.Libraries.Morrigan
             clDef.SetMethodName("NodeData()::Constructor");
             // Strings is never null, so callers can add entries without creating the dictionary.
             stringsData = new Dictionary<string, string>();
-            // Content is compared by reference in Node, so what is stored here decides how
-            // Contains and Remove match.
+            // Content is compared by value in Node's Contains and Remove.
             Content = data;
         }
 

@@ -127,9 +127,8 @@ namespace Nameless.Libraries.Morrigan.Structures
             {
                 for (int colIdx = 0; colIdx < matrix.GetLength(1); colIdx++)
                 {
-                    // This calls ToString on the raw data, not the cell, so FormatStringCell is
-                    // bypassed and null data throws.
-                    matrix[rowIdx, colIdx] = rows[rowIdx].Data[colIdx].Data.ToString();
+                    // The cell's ToString applies its FormatStringCell when it has one.
+                    matrix[rowIdx, colIdx] = rows[rowIdx].Data[colIdx].ToString();
                 }
             }
             return matrix;

@@ -1,0 +1,9 @@
+namespace Nameless.Libraries.Yggdrasil.Lilith
+{
+    /// <summary>
+    /// The type of no result.
+    /// </summary>
+    public class Nothingness
+    {
+    }
+}
