@@ -4,7 +4,6 @@ using Nameless.Libraries.HoukagoTeaTime.Exceptions;
 using Nameless.Libraries.HoukagoTeaTime.Messages;
 using Nameless.Libraries.HoukagoTeaTime.Mio.Structures;
 using Nameless.Libraries.Yggdrasil.Lilith;
-using Nameless.Libraries.Yggdrasil.Lilith.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

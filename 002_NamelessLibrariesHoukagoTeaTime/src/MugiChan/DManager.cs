@@ -860,9 +860,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
                 // text groups.
                 typedData.Add(new TypedValue(Convert.ToInt32(DxfCode.ExtendedDataRegAppName), regAppName));
 
-                // The loop starts at index 1, so only the entries from the second onward are
-                // written as text values after the application name.
-                for (int i = 1; i < paramValues.Length; i++)
+                for (int i = 0; i < paramValues.Length; i++)
                 {
                     typedData.Add(new TypedValue(Convert.ToInt32(DxfCode.Text), paramValues[i]));
                 }

@@ -5,15 +5,12 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.ApplicationServices;
 using Nameless.Libraries.HoukagoTeaTime;
-using Nameless.Libraries.HoukagoTeaTime.Riki;
-using Nameless.Libraries.HoukagoTeaTime.Normalizer;
 using Nameless.Libraries.HoukagoTeaTime.Messages;
 using Nameless.Libraries.HoukagoTeaTime.Exceptions;
 using Nameless.Libraries.HoukagoTeaTime.Mio;
 using Nameless.Libraries.HoukagoTeaTime.Mio.Structures;
 using Nameless.Libraries.HoukagoTeaTime.Mio.Entities;
 using Nameless.Libraries.Yggdrasil.Lilith;
-using Nameless.Libraries.Yggdrasil.Lilith.Exceptions;
 
 namespace Nameless.Libraries.HoukagoTeaTime.Mio.Entities
 {

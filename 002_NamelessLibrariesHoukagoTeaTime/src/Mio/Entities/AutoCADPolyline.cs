@@ -6,7 +6,6 @@ using Nameless.Libraries.HoukagoTeaTime.Messages;
 using Nameless.Libraries.HoukagoTeaTime.Mio.Structures;
 using Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility;
 using Nameless.Libraries.Yggdrasil.Lilith;
-using Nameless.Libraries.Yggdrasil.Lilith.Exceptions;
 
 namespace Nameless.Libraries.HoukagoTeaTime.Mio.Entities
 {

@@ -1,9 +1,7 @@
 using Nameless.Libraries.HoukagoTeaTime.Exceptions;
 using Nameless.Libraries.HoukagoTeaTime.Messages;
 using Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility;
-using Nameless.Libraries.HoukagoTeaTime.Roles;
 using Nameless.Libraries.Yggdrasil.Lilith;
-using Nameless.Libraries.Yggdrasil.Lilith.Exceptions;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;

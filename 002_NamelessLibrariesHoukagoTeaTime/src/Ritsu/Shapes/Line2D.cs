@@ -316,6 +316,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
             Double n = 0D;
             Double xint = 0D;
             Double yint = 0D;
+            // Horizontal and vertical lines keep their shared coordinate in cte.
+            if (direction == Orientation.Horizontal) return Math.Abs(pt.Y - cte);
+            if (direction == Orientation.Vertical) return Math.Abs(pt.X - cte);
             // Foot of the perpendicular from pt onto y = m·x + b. For y = x and pt (0,2): xint =
             // 2/2 = 1, yint = 1, and the distance is √2 ≈ 1.414.
             xint = (pt.X + (slope * pt.Y) - (slope * b)) / ((slope * slope) + 1);

@@ -13,7 +13,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes;
 /// <summary>
 /// Define a flat 2D polygon that contain vertex, perimeter and area.
 /// </summary>
-public class Region2D : Geometry2D {
+public class Region2D : Polygon2D {
     #region Private Fields
 
     private const string _Namespace = "Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes";
@@ -196,7 +196,10 @@ public class Region2D : Geometry2D {
 
     private List<Line2D> LoadSegments() {
         var buffer = new List<Line2D>();
-
+        // One side from each vertex to the next, the last one closing back to the first.
+        for (var i = 0; i < VertexCollection.Count; i++) {
+            buffer.Add(new Segment2D(VertexCollection[i], VertexCollection[(i + 1) % VertexCollection.Count]));
+        }
         return buffer;
     }
 

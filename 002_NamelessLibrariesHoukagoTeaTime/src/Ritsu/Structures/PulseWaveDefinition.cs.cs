@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Nameless.Libraries.HoukagoTeaTime.Messages;
-using Nameless.Libraries.HoukagoTeaTime.Pooka;
 using Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes;
 using Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility;
 using Nameless.Libraries.Morrigan.Structures;

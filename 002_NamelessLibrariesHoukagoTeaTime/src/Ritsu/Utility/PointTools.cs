@@ -11,7 +11,7 @@ using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
 {
     /// <summary>Class to define numerical tools regarding Points.</summary>
-    public class PointTools
+    public static class PointTools
     {
         #region Class Definition
 
@@ -76,7 +76,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
         /// The Z value that you want to give to the new Point3d.
         /// </param>
         /// <returns>A converted Point3d.</returns>
-        public static Point3d Point2Dto3D(Point2d pt, double defaultZ = 0)
+        public static Point3d Point2Dto3D(this Point2d pt, double defaultZ = 0)
         {
 
             return new Point3d(pt.X, pt.Y, defaultZ);
@@ -302,7 +302,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
         /// <param name="pt">The desired 2D Point.</param>
         /// <param name="numDecimals">Number of decimals that you want to use.</param>
         /// <returns>The shown point as string.</returns>
-        public static string FormatPoint(Point2d pt, int numDecimals)
+        public static string FormatPoint(this Point2d pt, int numDecimals)
         {
             // Math.Round uses banker's rounding by default, so 2.5 with 0 decimals prints as 2.
             // numDecimals must be between 0 and 15 or Math.Round throws. The number text follows

@@ -98,16 +98,16 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
             var ptsA = new System.Collections.Generic.List<double>();
             var ptsB = new System.Collections.Generic.List<double>();
 
-            // Shoelace terms for consecutive vertex pairs. The closing edge back to the first
-            // vertex is never added.
-            for (var i = 0; i < vertCollection.Count - 1; i++)
+            // Shoelace terms for consecutive vertex pairs, the closing edge back to the first
+            // vertex included.
+            for (var i = 0; i < vertCollection.Count; i++)
             {
-                ptsA.Add((vertCollection[i].X - meanX)*(vertCollection[i + 1].Y - meanY));
-                ptsB.Add((vertCollection[i + 1].X - meanX)*(vertCollection[i].Y - meanY));
+                var j = (i + 1) % vertCollection.Count;
+                ptsA.Add((vertCollection[i].X - meanX)*(vertCollection[j].Y - meanY));
+                ptsB.Add((vertCollection[j].X - meanX)*(vertCollection[i].Y - meanY));
             }
 
-            // Stops one pair short, so the last computed term is left out of the sum.
-            for (var i = 0; i < ptsA.Count - 1; i++)
+            for (var i = 0; i < ptsA.Count; i++)
             {
                 x += ptsA[i];
                 y += ptsB[i];

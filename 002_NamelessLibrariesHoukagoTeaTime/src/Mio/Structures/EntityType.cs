@@ -1,0 +1,58 @@
+namespace Nameless.Libraries.HoukagoTeaTime.Mio.Structures
+{
+    /// <summary>
+    /// The entity types, in the order of EntityData's class types.
+    /// </summary>
+    public enum EntityType
+    {
+        Unknown,
+        BlockReference,
+        MInsertBlock,
+        Table,
+        Body,
+        Curve,
+        Arc,
+        Circle,
+        Ellipse,
+        Leader,
+        Polyline,
+        Polyline2d,
+        Polyline3d,
+        Ray,
+        Spline,
+        Xline,
+        Line,
+        DBPoint,
+        DBText,
+        AttributeReference,
+        AttributeDefinition,
+        Dimension,
+        AlignedDimension,
+        ArcDimension,
+        DiametricDimension,
+        LineAngularDimension2,
+        Point3AngularDimension,
+        RadialDimension,
+        RadialDimensionLarge,
+        RotatedDimension,
+        Face,
+        Hatch,
+        Image,
+        RasterImage,
+        MLeader,
+        Mline,
+        MText,
+        PolyFaceMesh,
+        PolygonMesh,
+        Region,
+        Section,
+        Shape,
+        Solid,
+        Solid3d,
+        SubDMesh,
+        Surface,
+        LoftedSurface,
+        PlaneSurface,
+        SweptSurface
+    }
+}
