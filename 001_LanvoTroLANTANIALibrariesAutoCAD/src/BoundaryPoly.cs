@@ -481,10 +481,8 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                 for (int i = 0; i < ents.Count; i++)
                 {
                     index = ((double)i) / contant;
-                    // The fraction i / count lies in [0, 1), so rounding it to an int gives 0 for
-                    // the first half of the selection and 1 from the midpoint onward; the dialog
-                    // bar receives only those two values, not a percentage.
-                    BoundaryPoly.index = (int)Math.Round(index, 0);
+                    // The dialog bar receives the percentage of the labels done.
+                    BoundaryPoly.index = (int)Math.Round(index * 100, 0);
                     #region OldCode
                     string currentHandleText = ents[i].Handle.Value.ToString();
 

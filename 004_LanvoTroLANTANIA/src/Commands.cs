@@ -153,10 +153,9 @@ namespace LanvoTro.LANTANIA
 
             if (Selector.Entity<Polyline>("Selecciona un elemento de la capa " + LAYER_CONSTRUCCIONES + " para actualizar su CUV", out outputPl))
             {
-                // The message names the CUV layer, but the check is against the building layer.
                 if (outputPl.Layer != LAYER_CONSTRUCCIONES)
                 {
-                    ed.WriteMessage("\nError: Esa polilinea no es de la capa " + LAYER_CUVS + " \n");
+                    ed.WriteMessage("\nError: Esa polilinea no es de la capa " + LAYER_CONSTRUCCIONES + " \n");
                     return;
                 }
                 else
@@ -239,7 +238,7 @@ namespace LanvoTro.LANTANIA
             {
                 if (outputPl.Layer != LAYER_CONSTRUCCIONES)
                 {
-                    ed.WriteMessage("\nError: Esa polilinea no es de la capa " + LAYER_CUVS + " \n");
+                    ed.WriteMessage("\nError: Esa polilinea no es de la capa " + LAYER_CONSTRUCCIONES + " \n");
                     return;
                 }
                 else
@@ -310,10 +309,8 @@ namespace LanvoTro.LANTANIA
 
                     }
 
-                    // Moves the new hatches to the result layer held in the field 'layer', which
-                    // this command does not set. The layer used is whichever one the last command
-                    // that set it left there.
-                    AutoCADLayer.UpdateLayer(collectionFinal, layer);
+                    // Moves the new hatches to the building result layer.
+                    AutoCADLayer.UpdateLayer(collectionFinal, vivLayer);
 
                 }
                 

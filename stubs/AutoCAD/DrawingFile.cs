@@ -7,6 +7,9 @@ using System.Linq;
 using System.Text;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.Gis.Map.Constants;
+using Autodesk.Gis.Map.ObjectData;
+using ODTable = Autodesk.Gis.Map.ObjectData.Table;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
@@ -83,6 +86,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         var xrecord = new Xrecord { Data = new ResultBuffer(t.Skip(2).Select(s => new TypedValue((int)DxfCode.Text, s)).ToArray()) };
                         db.Get<DBDictionary>(db.NamedObjectsDictionaryId).SetAt(t[1], xrecord);
                         break;
+                    case "ODTABLE":
+                        db.ObjectData.Define(t[1], t.Skip(2).Select(f => Tables.Field(f.Split(':')[0], f.Split(':')[1])));
+                        break;
+                    case "OD":
+                        ODTable table = db.ObjectData[t[1]];
+                        table.Attach(Convert.ToInt64(t[2], 16), t.Skip(3).Select((v, i) => Value(table.FieldDefinitions[i].Type, v)).ToArray());
+                        break;
                     default:
                         throw new InvalidDataException("Unknown drawing line: " + raw);
                 }
@@ -122,6 +132,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (DBDictionaryEntry e in db.Get<DBDictionary>(db.NamedObjectsDictionaryId))
                 if (db.objects[e.Value.handle] is Xrecord x && x.Data != null)
                     sb.Append("XRECORD ").Append(e.Key).AppendLine(string.Concat(x.Data.AsArray().Select(v => " " + Quote(Convert.ToString(v.Value, Inv)))));
+            foreach (ODTable table in db.ObjectData.tables)
+            {
+                sb.Append("ODTABLE ").Append(table.Name).AppendLine(string.Concat(table.FieldDefinitions.Select(f =>
+                    " " + f.Name + ":" + (f.Type == DataType.Integer ? "INT" : f.Type == DataType.Real ? "REAL" : f.Type == DataType.Point ? "POINT" : "CHAR"))));
+                foreach (var pair in table.records)
+                    if (db.objects.TryGetValue(pair.Key, out DBObject owner) && !owner.IsErased)
+                        foreach (object[] values in pair.Value)
+                            sb.Append("OD ").Append(table.Name).Append(' ').Append(pair.Key.ToString("X")).AppendLine(string.Concat(values.Select(v =>
+                                " " + (v is Point3d p ? Format(p) : v is string s ? Quote(s) : Convert.ToString(v, Inv)))));
+            }
             File.WriteAllText(fileName, sb.ToString());
         }
 
@@ -152,6 +172,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             if (ent.Color.ColorMethod == ColorMethod.ByAci || ent.Color.ColorMethod == ColorMethod.ByColor) line += " color=" + ent.Color;
             return line;
+        }
+
+        private static object Value(DataType type, string s)
+        {
+            switch (type)
+            {
+                case DataType.Integer: return int.Parse(s, Inv);
+                case DataType.Real: return double.Parse(s, Inv);
+                case DataType.Point: return Point(s);
+                default: return s;
+            }
         }
 
         private static string Format(Point2d p) => p.X.ToString("R", Inv) + "," + p.Y.ToString("R", Inv);

@@ -11,6 +11,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Database : IDisposable
     {
         internal readonly Dictionary<long, DBObject> objects = new Dictionary<long, DBObject>();
+        internal readonly Autodesk.Gis.Map.ObjectData.Tables ObjectData = new Autodesk.Gis.Map.ObjectData.Tables();
         private long nextHandle = 1;
 
         public TransactionManager TransactionManager { get; }

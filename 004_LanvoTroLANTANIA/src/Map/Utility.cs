@@ -7,9 +7,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Gis.Map;
 using Autodesk.Gis.Map.Constants;
-using Autodesk.Gis.Map.ImportExport;
 using Autodesk.Gis.Map.Project;
-using Autodesk.Gis.Map.Utilities;
 using Autodesk.Gis.Map.ObjectData;
 using Table = Autodesk.Gis.Map.ObjectData.Table;
 using DataType = Autodesk.Gis.Map.Constants.DataType;
@@ -124,14 +122,6 @@ namespace LanvoTro.LANTANIA.Map
                 return false;
             }
             Table odTable = mMapProj.ODTables[tableName];
-
-            // Only tables whose name starts with "CNR" may be written. Any other defined table
-            // gets the same "not defined" message and nothing is changed.
-            if (!tableName.StartsWith("CNR"))
-            {
-                mError.Append("Object Data Table is not defined: " + tableName + ".");
-                return false;
-            }
 
             using (Records records = mMapProj.ODTables[tableName].GetObjectTableRecords(0, entId, OpenMode.OpenForWrite, false))
             {
