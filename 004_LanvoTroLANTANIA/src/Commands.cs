@@ -1267,16 +1267,20 @@ namespace LanvoTro.LANTANIA
             List<string> listOfLayers_temp = new List<string>();
             Dictionary<string, LayerStatus> state_temp = new Dictionary<string, LayerStatus>();
 
-            // Block capture also needs the lot outlines and the block result layer. Lot capture
-            // needs the building outlines and the lot result layer. Any other polygon layer is
-            // treated as the building case, which needs only the building result layer.
+            // Block capture also needs the lot outlines, the block result layer and the lot result
+            // layer, whose hatches inside a confirmed block are erased. Lot capture needs the
+            // building outlines, the lot result layer and the building result layer. Any other
+            // polygon layer is treated as the building case, which needs only the building result
+            // layer.
             if (CapaPoligono == LAYER_MANZANAS)
             {
                 freezeLayers.Remove(LAYER_LOTES);
                 freezeLayers.Remove(LAYER_RESULTADO_MANZANAS);
+                freezeLayers.Remove(LAYER_RESULTADO_LOTES);
 
                 listOfLayers.Add(LAYER_LOTES);
                 listOfLayers.Add(LAYER_RESULTADO_MANZANAS);
+                listOfLayers.Add(LAYER_RESULTADO_LOTES);
             }
             else
             {
@@ -1284,9 +1288,11 @@ namespace LanvoTro.LANTANIA
                 {
                     freezeLayers.Remove(LAYER_CONSTRUCCIONES);
                     freezeLayers.Remove(LAYER_RESULTADO_LOTES);
+                    freezeLayers.Remove(LAYER_RESULTADO_CONSTRUCCIONES);
 
                     listOfLayers.Add(LAYER_CONSTRUCCIONES);
                     listOfLayers.Add(LAYER_RESULTADO_LOTES);
+                    listOfLayers.Add(LAYER_RESULTADO_CONSTRUCCIONES);
                 }
                 else 
                 {

@@ -16,6 +16,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     internal static class DrawingFile
     {
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        private static readonly string[] Entities = { "PLINE", "LINE", "CIRCLE", "TEXT", "MTEXT", "INSERT", "HATCH" };
 
         internal static void Read(Database db, string fileName)
         {
@@ -23,7 +24,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             BlockTable bt = db.Get<BlockTable>(db.BlockTableId);
             LayerTable lt = db.Get<LayerTable>(db.LayerTableId);
             BlockTableRecord ms = db.Get<BlockTableRecord>(db.CurrentSpaceId);
-            foreach (string raw in File.ReadAllLines(fileName))
+            string[] lines = File.ReadAllLines(fileName);
+            // New records take handles past every handle the file gives its entities.
+            foreach (List<string> t in lines.Select(Tokens))
+                if (t.Count > 2 && Entities.Contains(t[0])) db.Reserve(Convert.ToInt64(t[1], 16));
+            foreach (string raw in lines)
             {
                 List<string> t = Tokens(raw);
                 if (t.Count == 0 || t[0].StartsWith("#")) continue;

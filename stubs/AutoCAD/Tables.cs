@@ -46,15 +46,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj.ObjectId;
         }
 
+        /// <summary>Keeps a handle of a drawing file for its object; a handle already in use is refused.</summary>
+        internal void Reserve(long handle)
+        {
+            if (objects.ContainsKey(handle)) throw new System.IO.InvalidDataException("Handle in use: " + handle.ToString("X"));
+            nextHandle = Math.Max(nextHandle, handle + 1);
+        }
+
         /// <summary>Adds an object under a handle read from a drawing file.</summary>
         internal ObjectId Add(DBObject obj, ObjectId owner, long handle)
         {
-            nextHandle = Math.Max(nextHandle, handle);
             obj.db = this;
             obj.handle = handle;
             obj.OwnerId = owner;
             objects[handle] = obj;
-            nextHandle = Math.Max(nextHandle, handle + 1);
             return obj.ObjectId;
         }
 

@@ -27,20 +27,52 @@ namespace Autodesk.AutoCAD.Host
             return 0;
         }
 
+        private static Document doc;
+        private static Dictionary<string, MethodInfo> commands;
+        private static Dictionary<Type, object> instances;
+
         /// <summary>Runs a session: args are the drawing in, the drawing out and the plug-ins; input is the command line.</summary>
         public static void Run(string[] args, TextReader input)
         {
-            Document doc = Application.DocumentManager.Open(args[0]);
-            var commandLine = new CommandLine(input);
-            Editor.Input = commandLine;
-            var commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
-            foreach (string dll in args.Skip(2))
+            Open(args[0]);
+            Load(args.Skip(2));
+            Execute(input);
+            doc.Database.SaveAs(args[1], DwgVersion.Current);
+        }
+
+        /// <summary>Opens a drawing as the active document, with no command class instance yet.</summary>
+        public static Document Open(string drawing)
+        {
+            doc = Application.DocumentManager.Open(drawing);
+            commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
+            instances = new Dictionary<Type, object>();
+            return doc;
+        }
+
+        /// <summary>Loads plug-in assemblies as NETLOAD does: every [CommandMethod] method becomes a command.</summary>
+        public static void Load(IEnumerable<string> dlls)
+        {
+            foreach (string dll in dlls)
                 foreach (Type type in Assembly.LoadFrom(dll).GetTypes())
                     foreach (MethodInfo method in type.GetMethods())
                         foreach (CommandMethodAttribute attribute in method.GetCustomAttributes<CommandMethodAttribute>())
                             commands[attribute.GlobalName] = method;
-            var instances = new Dictionary<Type, object>();
+        }
+
+        /// <summary>The document's one instance of a command class.</summary>
+        public static object Instance(Type type)
+        {
+            if (!instances.TryGetValue(type, out object target)) instances[type] = target = Activator.CreateInstance(type);
+            return target;
+        }
+
+        /// <summary>Runs what is queued, then the command line, until the input ends.</summary>
+        public static void Execute(TextReader input)
+        {
+            var commandLine = new CommandLine(input);
+            Editor.Input = commandLine;
             var views = new Stack<ViewTableRecord>();
+            while (doc.Pending.Count > 0) commandLine.Queue(doc.Pending.Dequeue());
 
             string line;
             while ((line = commandLine.ReadLine()) != null)
@@ -54,12 +86,7 @@ namespace Autodesk.AutoCAD.Host
                     else if (name.Equals("REGEN", StringComparison.OrdinalIgnoreCase)) doc.Editor.Regen();
                     else if (name.Equals("-BOUNDARY", StringComparison.OrdinalIgnoreCase)) Boundary(doc);
                     else if (commands.TryGetValue(name, out MethodInfo method))
-                    {
-                        object target = null;
-                        if (!method.IsStatic && !instances.TryGetValue(method.DeclaringType, out target))
-                            instances[method.DeclaringType] = target = Activator.CreateInstance(method.DeclaringType);
-                        method.Invoke(target, null);
-                    }
+                        method.Invoke(method.IsStatic ? null : Instance(method.DeclaringType), null);
                     else
                     {
                         Console.WriteLine("Unknown command \"" + name.ToUpperInvariant() + "\".  Press F1 for help.");
@@ -74,7 +101,6 @@ namespace Autodesk.AutoCAD.Host
                 doc.OnCommandEnded(name.ToUpperInvariant());
                 while (doc.Pending.Count > 0) commandLine.Queue(doc.Pending.Dequeue());
             }
-            doc.Database.SaveAs(args[1], DwgVersion.Current);
         }
 
         /// <summary>ZOOM: E shows the extents of the visible objects, P the previous view.</summary>
