@@ -32,7 +32,7 @@ namespace LANTANIA.Tests
         [Fact]
         public void ChecarColisionTellsWhetherThePointIsInside()
         {
-            var doc = Cad.Open("lotes.dwg", "5,5\n0,0\n20,0\n20,20\n0,20\n\n");
+            var doc = Cad.Open("lotes.dwg", "5,8\n0,0\n20,0\n20,20\n0,20\n\n");
             string printed = Cad.Printed(() => new BoundaryPoly().ChecarColision());
             Assert.EndsWith("Si lo contiene.", printed);
             string[] drawing = Saved(doc);

@@ -36,12 +36,13 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
             Point2dCollection newPts;
             Segment2D newLine;
 
-            // A downward vertical segment is sorted ascending so that the lower point comes first,
-            // which lines it up with the -90° angle from Atan.
+            // The point with the smaller X comes first, so the extension runs along the angle from
+            // Atan. A downward vertical segment is sorted descending so that the upper point comes
+            // first, which lines it up with the -90° angle from Atan.
             if (deltaX == 0 && deltaY < 0)
-                newPts = PointTools.SortPoints(OrderType.Ascending, startPt, endPt);
-            else
                 newPts = PointTools.SortPoints(OrderType.Descending, startPt, endPt);
+            else
+                newPts = PointTools.SortPoints(OrderType.Ascending, startPt, endPt);
 
             // If sorting put endPt first, the requested side is swapped so the extension still
             // lands on the caller's start or end point.
