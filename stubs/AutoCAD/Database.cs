@@ -62,7 +62,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database => db;
         public ObjectId OwnerId { get; internal set; }
         public bool IsErased { get; private set; }
-        public bool IsNewObject => db == null;
         public ObjectId ExtensionDictionary => extensionDictionary;
 
         public ResultBuffer XData
@@ -187,7 +186,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { this.db = db; }
 
         public Transaction TopTransaction => stack.Count > 0 ? stack.Peek() : null;
-        public int NumberOfActiveTransactions => stack.Count;
 
         public Transaction StartTransaction()
         {

@@ -223,7 +223,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d Normal { get; set; }
         public bool Associative { get; set; }
         public string PatternName { get; private set; }
-        public int NumberOfLoops => boundary.Count == 0 ? 0 : 1;
         internal IEnumerable<ObjectId> Boundary => boundary;
 
         public void SetHatchPattern(HatchPatternType patType, string name) => PatternName = name;

@@ -5,14 +5,6 @@ using System.Globalization;
 
 namespace Autodesk.AutoCAD.Geometry
 {
-    public class Tolerance
-    {
-        public double EqualPoint { get; }
-        public double EqualVector { get; }
-        public Tolerance(double equalVector, double equalPoint) { EqualVector = equalVector; EqualPoint = equalPoint; }
-        public static Tolerance Global { get; } = new Tolerance(1e-12, 1e-10);
-    }
-
     public struct Point2d
     {
         public double X { get; }
@@ -22,12 +14,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetDistanceTo(Point2d p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public Point2d Add(Vector2d v) => new Point2d(X + v.X, Y + v.Y);
-        public Point2d Subtract(Vector2d v) => new Point2d(X - v.X, Y - v.Y);
-        public bool IsEqualTo(Point2d p) => GetDistanceTo(p) <= Tolerance.Global.EqualPoint;
-        public bool IsEqualTo(Point2d p, Tolerance t) => GetDistanceTo(p) <= t.EqualPoint;
-        public double[] ToArray() => new[] { X, Y };
         public static Point2d operator +(Point2d p, Vector2d v) => p.Add(v);
-        public static Point2d operator -(Point2d p, Vector2d v) => p.Subtract(v);
         public static Vector2d operator -(Point2d a, Point2d b) => b.GetVectorTo(a);
         public static bool operator ==(Point2d a, Point2d b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(Point2d a, Point2d b) => !(a == b);
@@ -49,8 +36,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d GetVectorTo(Point3d p) => p - this;
         public Point3d Add(Vector3d v) => new Point3d(X + v.X, Y + v.Y, Z + v.Z);
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
-        public bool IsEqualTo(Point3d p) => GetDistanceTo(p) <= Tolerance.Global.EqualPoint;
-        public double[] ToArray() => new[] { X, Y, Z };
         public static Point3d operator +(Point3d p, Vector3d v) => p.Add(v);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -67,13 +52,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public Vector2d(double x, double y) { X = x; Y = y; }
         public double Length => Math.Sqrt(X * X + Y * Y);
-        public double Angle { get { double a = Math.Atan2(Y, X); return a < 0 ? a + 2 * Math.PI : a; } }
-        public Vector2d GetNormal() => new Vector2d(X / Length, Y / Length);
         public Vector2d RotateBy(double angle) => new Vector2d(X * Math.Cos(angle) - Y * Math.Sin(angle), X * Math.Sin(angle) + Y * Math.Cos(angle));
-        public double DotProduct(Vector2d v) => X * v.X + Y * v.Y;
-        public double GetAngleTo(Vector2d v) => Math.Acos(Math.Max(-1, Math.Min(1, DotProduct(v) / (Length * v.Length))));
-        public static Vector2d XAxis => new Vector2d(1, 0);
-        public static Vector2d YAxis => new Vector2d(0, 1);
         public static Vector2d operator *(Vector2d v, double s) => new Vector2d(v.X * s, v.Y * s);
         public static Vector2d operator *(double s, Vector2d v) => v * s;
         public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
@@ -88,13 +67,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double Z { get; }
         public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public static Vector3d XAxis => new Vector3d(1, 0, 0);
-        public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
-        public Vector3d GetNormal() => new Vector3d(X / Length, Y / Length, Z / Length);
-        public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
-        public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
-        public double GetAngleTo(Vector3d v) => Math.Acos(Math.Max(-1, Math.Min(1, DotProduct(v) / (Length * v.Length))));
         public static Vector3d operator *(Vector3d v, double s) => new Vector3d(v.X * s, v.Y * s, v.Z * s);
         public static Vector3d operator *(double s, Vector3d v) => v * s;
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -108,7 +81,6 @@ namespace Autodesk.AutoCAD.Geometry
         private readonly double scale;
         private readonly Vector3d shift;
         private Matrix3d(double scale, Vector3d shift) { this.scale = scale; this.shift = shift; }
-        public static Matrix3d Identity => new Matrix3d(1, new Vector3d());
         public static Matrix3d Scaling(double factor, Point3d center) =>
             new Matrix3d(factor, new Vector3d(center.X * (1 - factor), center.Y * (1 - factor), center.Z * (1 - factor)));
         public static Matrix3d Displacement(Vector3d v) => new Matrix3d(1, v);

@@ -19,9 +19,8 @@ namespace Autodesk.AutoCAD.Runtime
     public class CommandMethodAttribute : Attribute
     {
         public string GlobalName { get; }
-        public CommandFlags Flags { get; }
         public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; }
     }
 
     public class RXClass

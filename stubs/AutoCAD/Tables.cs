@@ -22,7 +22,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId CurrentSpaceId { get; }
         public ObjectId Tablestyle => ObjectId.Null;
         public ObjectId Clayer { get; set; }
-        public string Filename { get; private set; } = "";
 
         public Database() : this(true, true) { }
 
@@ -76,7 +75,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
             if (!System.IO.File.Exists(fileName)) throw new Runtime.Exception(Runtime.ErrorStatus.FileNotFound);
-            Filename = fileName;
             DrawingFile.Read(this, fileName);
         }
 
