@@ -93,7 +93,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void UpgradeOpen() => db?.TransactionManager.Record(this);
         public void Erase() { UpgradeOpen(); IsErased = true; }
-        public void Erase(bool erasing) { UpgradeOpen(); IsErased = erasing; }
 
         public void CreateExtensionDictionary()
         {

@@ -23,8 +23,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Tablestyle => ObjectId.Null;
         public ObjectId Clayer { get; set; }
 
-        public Database() : this(true, true) { }
-
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
             TransactionManager = new TransactionManager(this);
