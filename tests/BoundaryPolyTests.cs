@@ -22,11 +22,12 @@ namespace LANTANIA.Tests
         public void BPolyCmdTestTracesTheSelectedLabels()
         {
             var doc = Cad.Open("lotes.dwg", "30 32\n");
-            Cad.Printed(() => new BoundaryPoly().BPolyCMD_Test());
+            Assert.DoesNotContain("Error", Cad.Printed(() => new BoundaryPoly().BPolyCMD_Test()));
             string[] drawing = Saved(doc);
-            Assert.Contains(drawing, l => l.StartsWith("PLINE") && l.EndsWith(" 0 CLOSED 0,0 50,0 50,30 0,30 color=1"));
+            Assert.Contains(drawing, l => l.StartsWith("PLINE") && l.EndsWith(" SMB_LOTES CLOSED 0,0 50,0 50,30 0,30 color=1"));
             Assert.Equal(3, drawing.Count(l => l.StartsWith("PLINE")));
-            Assert.Equal(2, drawing.Count(l => l.StartsWith("LINE") && l.Contains(" 120,")));
+            Assert.Equal(2, drawing.Count(l => l.StartsWith("LINE") && l.Contains(" SMB_LOTES_ERROR 120,")));
+            Assert.Contains("LAYER SMB_LOTES_ERROR COLOR 255,0,0", drawing);
         }
 
         [Fact]

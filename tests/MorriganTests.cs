@@ -39,10 +39,15 @@ namespace LANTANIA.Tests
             Assert.False(a.OnlyChild);
             Assert.True(leaf.OnlyChild);
             Assert.Equal(new[] { a, b, c }, new System.Collections.Generic.List<Node>(tree.Root));
+            Assert.Equal(-1, tree.Root.ChildIndex);
+            Assert.Same(b, tree.Root[b.ChildIndex]);
             Assert.True(tree.Root.Contains(new Node(new NodeData(5))));
             Assert.True(tree.Root.Remove(new Node(new NodeData(5))));
             Assert.Equal(new[] { b, c }, tree.Root.Children);
             Assert.False(tree.Root.Contains(new Node(new NodeData(5))));
+            Assert.Equal(new[] { 0, 1 }, new[] { b.ChildIndex, c.ChildIndex });
+            Assert.True(a.Remove(leaf));
+            Assert.Equal(0, a.Count);
         }
 
         [Fact]
@@ -61,6 +66,7 @@ namespace LANTANIA.Tests
             AutomatonState<char> digits = new AutomatonState<char>(1, t => t == '-' ? 0 : throw new System.FormatException(), "Se esperaba un guion");
             Automaton<char> automaton = new Automaton<char>(start, "Error");
             automaton.Add(digits);
+            Assert.Same(digits, automaton.MatrixTransition[1]);
             automaton.Evaluate('1', '-', '2');
             Assert.Empty(automaton.Errors);
             automaton.Evaluate('1', '2', '3');

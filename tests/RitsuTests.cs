@@ -69,6 +69,8 @@ namespace LANTANIA.Tests
             List<Line2D> sides = region.Segments;
             Assert.Equal(4, sides.Count);
             Assert.Equal(new Point2d(0, 0), ((Segment2D)sides[3]).EndPoint);
+            var triangle = new Region2D(Pts(0, 0, 4, 0, 2, 3));
+            Assert.Equal(new[] { 4.0, 3.0 }, new[] { triangle.Length, triangle.Width });
         }
 
         [Fact]
@@ -84,10 +86,10 @@ namespace LANTANIA.Tests
             Assert.Equal(new Point2d(2, 1), box.MidPoint);
             BoundingBox2D bigger = box.ScaleBox(2);
             Assert.Equal(new Point2d(-2, -1), bigger.MinPoint);
-            var ents = new List<Polyline> { Pline(0, 0, 1, 1), Pline(-1, 3, 2, 2) };
+            var ents = new List<Polyline> { Pline(0, 0, 3, 1, 2, 5), Pline(-1, 4, 2, 8) };
             BoundingBox2D.GetBoundingPoints(ents, out Point2d min, out Point2d max);
-            Assert.Equal(new Point2d(-1, 2), min);
-            Assert.Equal(new Point2d(2, 3), max);
+            Assert.Equal(new Point2d(-1, 0), min);
+            Assert.Equal(new Point2d(3, 8), max);
         }
 
         [Fact]
@@ -100,10 +102,11 @@ namespace LANTANIA.Tests
             Assert.Equal(0, arc.VertexCollection[2].X, 9);
             Assert.Equal(1, arc.VertexCollection[2].Y, 9);
 
-            var buffer = new Buffer2D(Pts(0, 0, 10, 0), 1);
-            Assert.Equal(4, buffer.VertexCollection.Count);
-            Assert.Contains(buffer.VertexCollection, p => System.Math.Abs(p.Y - 1) < 1e-9);
-            Assert.Contains(buffer.VertexCollection, p => System.Math.Abs(p.Y + 1) < 1e-9);
+            var buffer = new Buffer2D(Pts(0, 0, 5, 0, 10, 0), 1);
+            Assert.Equal(6, buffer.VertexCollection.Count);
+            Assert.Equal(new[] { 5.0, 1.0, 5.0, -1.0 }, new[] { buffer.VertexCollection[1].X, buffer.VertexCollection[1].Y, buffer.VertexCollection[4].X, buffer.VertexCollection[4].Y }.Select(d => System.Math.Round(d, 9)));
+            buffer = new Buffer2D(Pts(0, 0, 5, 0, 5, 5), 1);
+            Assert.Equal(new[] { 4.0, 1.0, 6.0, -1.0 }, new[] { buffer.VertexCollection[1].X, buffer.VertexCollection[1].Y, buffer.VertexCollection[4].X, buffer.VertexCollection[4].Y }.Select(d => System.Math.Round(d, 9)));
 
             Geometry2D scaled = Scaler.Geometry2d(new Geometry2D(Pts(0, 0, 2, 0, 2, 2, 0, 2)), 2);
             Assert.Equal(new Point2d(-1, -1), scaled.VertexCollection[0]);
@@ -146,6 +149,8 @@ namespace LANTANIA.Tests
             Assert.Equal(10, (v * 2).Magnitude, 9);
             Vector orthogonal = Vector.GetOrthogonalVector(new Vector(0, 1), new Point2d(0, 0), VectorFlow.Possitive, 2);
             Assert.Equal(-2, orthogonal.X, 9);
+            orthogonal = Vector.GetOrthogonalVector(new Vector(1, 0), new Point2d(10, 10), VectorFlow.Negative, 2);
+            Assert.Equal(new[] { 10.0, 8.0 }, new[] { orthogonal.X, orthogonal.Y }.Select(d => System.Math.Round(d, 9)));
 
             var right = new Angle(90, AngleType.Degree);
             Assert.Equal(System.Math.PI / 2, right.AsRadians, 12);

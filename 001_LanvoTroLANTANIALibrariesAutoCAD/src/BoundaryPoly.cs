@@ -324,6 +324,9 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
             List<Entity> ents;
             if (Selector.Entities("Selecciona una region de trabajo", FilterTextLayer, out ents))
             {
+                errorLayer = new AutoCADLayer(ERROR_LAYER);
+                new TransactionMoment<object, bool>(ChangeLayerColor, "Error al cambiar de color la capa").Run(ERROR_LAYER, CrossColor);
+                boundLayer = new AutoCADLayer(BOUND_LAYER);
                 NuBPolyResult = new List<BoundaryResult>();
                 for (int i = 0; i < ents.Count; i++)
                 {

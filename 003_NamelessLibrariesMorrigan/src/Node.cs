@@ -150,6 +150,7 @@ namespace Nameless.Libraries.Morrigan
             Data        = content;
             Children    = new Node[0];
             parent      = null;
+            index       = -1;
             IsReadOnly  = readOnly;
         }
 
@@ -172,9 +173,7 @@ namespace Nameless.Libraries.Morrigan
                 // The added node's previous parent is not told, so a node added twice appears in
                 // both children arrays.
                 item.parent = this;                
-                // Indexes start at 1 here, so the first child gets 1, not 0, and the root keeps
-                // the default 0 rather than -1.
-                item.index  = Children.Length + 1;                
+                item.index  = Children.Length;                
                 inserted[Children.Length] = item;
                 Children = inserted;
                 return Children[Children.Length - 1];
@@ -200,7 +199,7 @@ namespace Nameless.Libraries.Morrigan
                     inserted[i]     = Children[i];
                 }
                 item.parent     = this;
-                item.index      = Children.Length + 1;                
+                item.index      = Children.Length;                
                 inserted[Children.Length] = item;
                 Children        = inserted;
             }
@@ -274,8 +273,7 @@ namespace Nameless.Libraries.Morrigan
             int j = 1;
             if (!IsReadOnly)
             {
-                // A node's only child is never removed; with one child this returns false.
-                if (Children.Length > 1 && Contains(item))
+                if (Contains(item))
                 {
                     for (int i = 0; i < Children.Length; i++)
                     {
@@ -283,8 +281,8 @@ namespace Nameless.Libraries.Morrigan
                         if (!Equals(item.Data.Content, Children[i].Data.Content))
                         {
                             newChildren[j - 1] = Children[i];
-                            // Remaining children are renumbered from 1 in their new order.
-                            newChildren[j - 1].index = j;
+                            // Remaining children are renumbered from 0 in their new order.
+                            newChildren[j - 1].index = j - 1;
                             j++;
                         }
                     }

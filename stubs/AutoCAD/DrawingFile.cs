@@ -35,8 +35,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Color color = null;
                 if (t[t.Count - 1].StartsWith("color="))
                 {
-                    double[] c = Numbers(t[t.Count - 1].Substring(6));
-                    color = c.Length == 3 ? Color.FromRgb((byte)c[0], (byte)c[1], (byte)c[2]) : Color.FromColorIndex(ColorMethod.ByAci, (short)c[0]);
+                    color = ParseColor(t[t.Count - 1].Substring(6));
                     t.RemoveAt(t.Count - 1);
                 }
                 Entity ent = null;
@@ -49,7 +48,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         layer.IsLocked = t.Contains("LOCKED");
                         layer.IsHidden = t.Contains("HIDDEN");
                         int ci = t.IndexOf("COLOR");
-                        if (ci > 0) layer.Color = Color.FromColorIndex(ColorMethod.ByAci, short.Parse(t[ci + 1], Inv));
+                        if (ci > 0) layer.Color = ParseColor(t[ci + 1]);
                         break;
                     case "CURRENT":
                         db.Clayer = lt[t[1]];
@@ -124,7 +123,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 var l = db.Get<LayerTableRecord>(id);
                 sb.Append("LAYER ").Append(l.Name).Append(l.IsOff ? " OFF" : "").Append(l.IsFrozen ? " FROZEN" : "")
-                  .Append(l.IsLocked ? " LOCKED" : "").Append(l.IsHidden ? " HIDDEN" : "").Append(" COLOR ").Append(l.Color.ColorIndex).AppendLine();
+                  .Append(l.IsLocked ? " LOCKED" : "").Append(l.IsHidden ? " HIDDEN" : "").Append(" COLOR ").Append(l.Color).AppendLine();
             }
             sb.Append("CURRENT ").AppendLine(db.Get<LayerTableRecord>(db.Clayer).Name);
             foreach (ObjectId id in db.Get<BlockTable>(db.BlockTableId))
@@ -195,6 +194,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static string Quote(string s) => "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         private static string Unquote(string s) => s.StartsWith("\"") ? Tokens(s)[0] : s;
         private static double[] Numbers(string s) => s.Split(',').Select(x => double.Parse(x, Inv)).ToArray();
+
+        private static Color ParseColor(string s)
+        {
+            double[] c = Numbers(s);
+            return c.Length == 3 ? Color.FromRgb((byte)c[0], (byte)c[1], (byte)c[2]) : Color.FromColorIndex(ColorMethod.ByAci, (short)c[0]);
+        }
 
         private static Point3d Point(string s)
         {

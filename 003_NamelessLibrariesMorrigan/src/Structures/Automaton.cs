@@ -27,7 +27,10 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// <summary>
         /// GET. The index of states and their respective transition functions.
         /// </summary>
-        public Dictionary<int, AutomatonState<B>> MatrixTransition;
+        public Dictionary<int, AutomatonState<B>> MatrixTransition
+        {
+            get { return matrixTransition; }
+        }
 
         // The states index and their respective transition functions
         private Dictionary<int, AutomatonState<B>> matrixTransition;

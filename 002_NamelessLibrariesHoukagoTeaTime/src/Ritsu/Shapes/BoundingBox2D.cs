@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -125,10 +126,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
                     tMaxPoints.Add(PointTools.Point3Dto2D(ent.GeometricExtents.MaxPoint));
                 }
 
-                // The first element after sorting is taken as the minimum and the maximum corner
-                // over all entities.
-                minPoint = PointTools.SortPoints(OrderType.Ascending, tMinPoints.ToArray())[0];
-                maxPoint = PointTools.SortPoints(OrderType.Descending, tMaxPoints.ToArray())[0];
+                // The smallest X and Y over all entities make the minimum, the largest the maximum.
+                minPoint = new Point2d(tMinPoints.Min(p => p.X), tMinPoints.Min(p => p.Y));
+                maxPoint = new Point2d(tMaxPoints.Max(p => p.X), tMaxPoints.Max(p => p.Y));
             }
             else
             {

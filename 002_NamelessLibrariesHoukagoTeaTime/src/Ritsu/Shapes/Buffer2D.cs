@@ -83,9 +83,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
                     q = new Point2d((q1.X + q2.X) / 2, (q1.Y + q2.Y) / 2);
 
                     avg_vec = new Vector2d(Path[i].X - q.X, Path[i].Y - q.Y);
-                    // The length is sqrt(Size^2 + Size^2), so with Size 1 the inner offset is
-                    // about 1.414, independent of the corner angle.
-                    avg_vec = SetLength(avg_vec, Math.Sqrt(Math.Pow(vec.Length, 2) + Math.Pow(inv_vec.Length, 2)));
+                    // q lies Size * cos(half turn) from the path, so Size^2 / |avg_vec| keeps both
+                    // sides at Size: Size where the path runs straight, Size * sqrt(2) at a right angle.
+                    avg_vec = SetLength(avg_vec, this.Size * this.Size / avg_vec.Length);
 
 
                     bufferPts[i] = new Point2d(avg_vec.X + Path[i].X, avg_vec.Y + Path[i].Y);
@@ -104,7 +104,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
                     q = new Point2d((q1_inv.X + q2_inv.X) / 2, (q1_inv.Y + q2_inv.Y) / 2);
 
                     avg_vec = new Vector2d(Path[i].X - q.X, Path[i].Y - q.Y);
-                    avg_vec = SetLength(avg_vec, Math.Sqrt(Math.Pow(vec.Length, 2) + Math.Pow(inv_vec.Length, 2)));
+                    avg_vec = SetLength(avg_vec, this.Size * this.Size / avg_vec.Length);
 
                     bufferPts[(Path.Count * 2) - (i + 1)] = new Point2d(avg_vec.X + Path[i].X, avg_vec.Y + Path[i].Y);
                 }

@@ -80,10 +80,9 @@ public class Region2D : Polygon2D {
 
         //// Calculating properties.
         base.Perimeter = GetPerimeter();
-        // Length and Width are the X and Y spans between the sorted first and last vertices only,
-        // not the full extent of every vertex.
-        base.Length = max.X - min.X;
-        base.Width = max.Y - min.Y;
+        // Length and Width are the X and Y spans of all the vertices.
+        base.Length = VertexCollection.Max(p => p.X) - VertexCollection.Min(p => p.X);
+        base.Width = VertexCollection.Max(p => p.Y) - VertexCollection.Min(p => p.Y);
 
         //// Indicating definitions.
         ClassDefinition = new NamelessDefinition(_Namespace, _ClassName, _Version);

@@ -124,10 +124,10 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Structures
 
             else
             {
-                Angulo90 = 180.0;
+                Angulo90 = -90.0;
             }
 
-            // Possitive adds 90 degrees and any other flow adds 180. For example, with Va = (0,1)
+            // Possitive adds 90 degrees and any other flow subtracts 90. For example, with Va = (0,1)
             // the angle is 90, so Possitive gives a heading of 180 and, with magnitud 2 and base
             // (0,0), the point (-2,0).
             _x = magnitud * Math.Cos((Angulo90 + angle) * Math.PI / 180);
