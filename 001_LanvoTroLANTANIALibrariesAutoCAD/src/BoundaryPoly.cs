@@ -424,9 +424,12 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                 bg.WorkerSupportsCancellation = true;
 
                 // The progress worker starts before the layers are prepared and before the loop;
-                // IsFinished is set true only after the whole command body, so any exception
-                // thrown before that point leaves the worker polling.
+                // IsFinished is cleared before it starts and set true when the command body ends,
+                // also when it throws, so the worker stops polling.
+                IsFinished = false;
                 bg.RunWorkerAsync();
+                try
+                {
                 
 
                 //Crea la capa de errores o la actualiza.
@@ -468,8 +471,6 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                 
                 double contant = ((double)ents.Count);
                 double index = 0.0;
-
-                IsFinished = false;
 
                 ObjectIdCollection onlyBoundingIdCollection = new ObjectIdCollection();
                 List<Entity> boundingEntities;
@@ -543,9 +544,13 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
 
                 if (total > 0)
                 {
-                    // The whole list, skipped and newly traced lots alike, is written back to the
-                    // named object dictionary. Nothing is written when no lot was traced in this
-                    // run, for example when every selected lot had already succeeded.
+                    // The whole list, skipped and newly traced lots alike, and the stored lots left
+                    // out of this selection, is written back to the named object dictionary.
+                    // Nothing is written when no lot was traced in this run, for example when
+                    // every selected lot had already succeeded.
+                    foreach (KeyValuePair<string, StatusPoly> stored in currentDictionary)
+                        if (!ents.Exists(ent => ent.Handle.Value.ToString() == stored.Key))
+                            lista.Add(stored.Key + '|' + ((int)stored.Value).ToString());
                     DManager.AddTextTypedValue(DManager.ExtractXRecord(LOTES_HANDLE_LIST, DManager.AutoCADNOD), lista.ToArray() );
 
                     // Only after at least one success are the entities that were on the bound
@@ -566,7 +571,11 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                 // The regeneration is queued to the command line so it runs after this command
                 // returns and shows the restored layer states.
                 Application.DocumentManager.MdiActiveDocument.SendStringToExecute("REGEN ", true, false, false);
-
+                }
+                finally
+                {
+                    IsFinished = true;
+                }
             }
             IsFinished = true;
             Application.ShowAlertDialog("Total de elementos procesados exitosamente : " + totalSucceed + ", de un total de " + total + ".");
