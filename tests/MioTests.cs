@@ -67,7 +67,7 @@ namespace LANTANIA.Tests
             Assert.Equal("dos", Get<DBText>(Id(doc, 0x20)).TextString);
             Drawer.ChangeColor(Id(doc, 0x20), Color.FromColorIndex(ColorMethod.ByAci, 5));
             Assert.Equal(5, Get<DBText>(Id(doc, 0x20)).ColorIndex);
-            Drawer.Erase(Id(doc, 0x20), line.ObjectId);
+            Drawer.Erase(Id(doc, 0x20), line.ObjectId, line.ObjectId);
             Assert.True(Id(doc, 0x20).IsErased && line.ObjectId.IsErased);
         }
 
@@ -138,9 +138,13 @@ namespace LANTANIA.Tests
             Assert.Equal(ClockwiseDirection.CCW, Tools2D.CheckClockwiseDirection(square));
 
             Polyline arc = Get<Polyline>(Id(doc, 0x11));
+            ConvertGeometry.FlipPolyline(arc, false);
+            Assert.Equal(-1, arc.GetBulgeAt(0));
+            ConvertGeometry.FlipPolyline(arc, false);
             AutoCADPolyline.ClosePolyline(arc.ObjectId);
             Assert.True(arc.Closed);
             Assert.True(ConvertGeometry.TryConvertToGeometry2D(out Geometry2D flat, arc, 0.05, 5));
+            Assert.True(ConvertGeometry.TryConvertToGeometry2D(out flat, arc, 5));
             Assert.True(flat.VertexCollection.Count > 3);
             ConvertGeometry.EditPolyline(arc, true, 0.05, 5);
             Assert.Equal(flat.VertexCollection.Count, arc.NumberOfVertices);

@@ -42,6 +42,10 @@ namespace LANTANIA.Tests
             Assert.Equal(new Point2d(5, 5), at);
             Assert.Throws<JulietException>(() => vertical.GetY(1));
             Assert.Throws<JulietException>(() => horizontal.GetX(1));
+            var falling = new Line2D(new Point2d(0, 2), new Point2d(2, 0));
+            Assert.Equal(45, falling.AngleTo(vertical), 9);
+            Assert.Equal(135, falling.AngleTo(horizontal), 9);
+            Assert.True(new Line2D(double.NegativeInfinity, new Point2d(1, 1)).ParallelTo(vertical));
         }
 
         [Fact]
@@ -55,6 +59,7 @@ namespace LANTANIA.Tests
             Assert.Equal(3, a.GetY(3));
             Assert.Throws<JulietException>(() => a.GetY(6));
             Assert.Throws<JulietException>(() => a.GetX(-1));
+            Assert.False(Segment2D.RayIntersectSegments(new Line2D(Axial.X, 10), a, out at));
         }
 
         [Fact]
@@ -81,6 +86,7 @@ namespace LANTANIA.Tests
             Assert.True(quad.ContainsPoint(new Point2d(1, 1)));
             Assert.False(quad.ContainsPoint(new Point2d(5, 1)));
             Assert.Equal(90, quad.PtA_Ang, 6);
+            Assert.Equal(2, new Quadrilateral2D(Pts(0, 0, 0, 2, 4, 0, 4, 2), false).Width);
 
             var box = new BoundingBox2D(new Point2d(0, 0), new Point2d(4, 2));
             Assert.Equal(new Point2d(2, 1), box.MidPoint);
@@ -101,6 +107,7 @@ namespace LANTANIA.Tests
             Assert.Equal(5, arc.VertexCollection.Count);
             Assert.Equal(0, arc.VertexCollection[2].X, 9);
             Assert.Equal(1, arc.VertexCollection[2].Y, 9);
+            Assert.False(arc.Clockwise);
 
             var buffer = new Buffer2D(Pts(0, 0, 5, 0, 10, 0), 1);
             Assert.Equal(6, buffer.VertexCollection.Count);
@@ -108,6 +115,7 @@ namespace LANTANIA.Tests
             buffer = new Buffer2D(Pts(0, 0, 5, 0, 5, 5), 1);
             Assert.Equal(new[] { 4.0, 1.0, 6.0, -1.0 }, new[] { buffer.VertexCollection[1].X, buffer.VertexCollection[1].Y, buffer.VertexCollection[4].X, buffer.VertexCollection[4].Y }.Select(d => System.Math.Round(d, 9)));
 
+            Assert.DoesNotContain(new Buffer2D(Pts(0, 0, 5, 0, 5, 0, 10, 0), 1).VertexCollection.ToArray(), p => double.IsNaN(p.X));
             Geometry2D scaled = Scaler.Geometry2d(new Geometry2D(Pts(0, 0, 2, 0, 2, 2, 0, 2)), 2);
             Assert.Equal(new Point2d(-1, -1), scaled.VertexCollection[0]);
         }
@@ -149,6 +157,8 @@ namespace LANTANIA.Tests
             Assert.Equal(10, (v * 2).Magnitude, 9);
             Vector orthogonal = Vector.GetOrthogonalVector(new Vector(0, 1), new Point2d(0, 0), VectorFlow.Possitive, 2);
             Assert.Equal(-2, orthogonal.X, 9);
+            orthogonal = Vector.GetOrthogonalVector(new Vector(0, -1), new Point2d(0, 0), VectorFlow.Possitive, 2);
+            Assert.Equal(2, orthogonal.X, 9);
             orthogonal = Vector.GetOrthogonalVector(new Vector(1, 0), new Point2d(10, 10), VectorFlow.Negative, 2);
             Assert.Equal(new[] { 10.0, 8.0 }, new[] { orthogonal.X, orthogonal.Y }.Select(d => System.Math.Round(d, 9)));
 
@@ -174,6 +184,9 @@ namespace LANTANIA.Tests
             wave.InsertPulseInto(0, false);
             wave.RemovePulse(1);
             Assert.Equal(new[] { false, true, true, false, true }, wave.Pulses);
+            Assert.Equal(new Point2d(0, 0), wave.VertexCollection[0]);
+            wave.RemovePulse(0);
+            Assert.Equal(new Point2d(0, 1), wave.VertexCollection[0]);
             wave.ScaleWave(2);
             Assert.Equal(2, wave.WaveSize);
 

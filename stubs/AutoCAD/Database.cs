@@ -32,8 +32,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsErased => IsValid && db.objects[handle].IsErased;
         public Handle Handle => new Handle(handle);
         public Database Database => db;
-        public DBObject GetObject(OpenMode mode) => db.TransactionManager.Open(this, mode);
-        public DBObject GetObject(OpenMode mode, bool openErased) => GetObject(mode);
+        public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
+        public DBObject GetObject(OpenMode mode, bool openErased) => db.TransactionManager.Open(this, mode, openErased);
         public static bool operator ==(ObjectId a, ObjectId b) => a.db == b.db && a.handle == b.handle;
         public static bool operator !=(ObjectId a, ObjectId b) => !(a == b);
         public override bool Equals(object o) => o is ObjectId id && id == this;
@@ -193,9 +193,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return tr;
         }
 
-        internal DBObject Open(ObjectId id, OpenMode mode)
+        internal DBObject Open(ObjectId id, OpenMode mode, bool openErased)
         {
-            if (TopTransaction != null) return TopTransaction.GetObject(id, mode);
+            if (TopTransaction != null) return TopTransaction.GetObject(id, mode, openErased);
             if (!id.IsValid) throw new Runtime.Exception(Runtime.ErrorStatus.NullObjectId);
             return db.objects[id.handle];
         }

@@ -97,7 +97,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d StartPoint => GetPoint3dAt(0);
         public Point3d EndPoint => Closed ? StartPoint : GetPoint3dAt(NumberOfVertices - 1);
 
-        public CircularArc2d GetArcSegment2dAt(int index) =>
+        public CircularArc2d GetArcSegment2dAt(int index) => GetBulgeAt(index) == 0 ? throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput) :
             new CircularArc2d(GetPoint2dAt(index), GetPoint2dAt((index + 1) % NumberOfVertices), GetBulgeAt(index));
 
         public double Length

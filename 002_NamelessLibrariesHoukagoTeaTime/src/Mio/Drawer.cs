@@ -728,10 +728,10 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio
 
             foreach (ObjectId var in objIds[0])
             {
-                dbObject = var.GetObject(OpenMode.ForWrite);
+                // Erased objects are opened too, so ids that are already erased, or repeated in
+                // the collection, are skipped rather than failing the whole erase.
+                dbObject = var.GetObject(OpenMode.ForWrite, true);
 
-                // Ids that are already erased are skipped, so a duplicate id in the collection is
-                // not erased a second time.
                 if (!dbObject.IsErased)
                 {
                     dbObject.Erase();

@@ -165,11 +165,13 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio.Entities
             {
                 // The source database is built empty, with no default drawing, and has no
                 // document, because ReadDwgFile fills it from the file.
-                Database sourceDb = new Database(false, true);
-                sourceDb.ReadDwgFile(filePath.FullName, FileOpenMode.OpenForReadAndReadShare, true, null);
-                // The third argument keeps the source database intact, so sourceDb stays usable
-                // after the insert.
-                currentDoc.Database.Insert(blockName, sourceDb, true);
+                using (Database sourceDb = new Database(false, true))
+                {
+                    sourceDb.ReadDwgFile(filePath.FullName, FileOpenMode.OpenForReadAndReadShare, true, null);
+                    // The third argument keeps the source database intact; it is disposed, and
+                    // the file released, once the insert is done.
+                    currentDoc.Database.Insert(blockName, sourceDb, true);
+                }
             }
 
             // The block table was opened before the insert, yet the lookup by name still finds the

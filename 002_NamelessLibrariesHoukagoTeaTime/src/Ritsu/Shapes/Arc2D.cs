@@ -68,7 +68,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
             // Birulean Value for determining type of rotation.
             // Bulge  > 0 : Counter - Clockwise
             // Bulge <= 0 : Clockwise
-            rotType = bulge > 0;
+            rotType = bulge <= 0;
 
             pt0 = arcStartPoint;
             ptf = arcEndPoint;
@@ -135,11 +135,11 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
 
             // The step angle depends on whether the sweep crosses angle 0; the wrapped cases take
             // the remainder of a full turn.
-            if (Clockwise == false && startAngle < endAngle)
+            if (Clockwise == true && startAngle < endAngle)
             {
                 cDiv = ((new Angle(2 * System.Math.PI, AngleType.Radians)) - (end - startAngle)) / (double)numSegments;
             }
-            else if (Clockwise == true && startAngle > endAngle)
+            else if (Clockwise == false && startAngle > endAngle)
             {
                 cDiv = ((new Angle(2 * System.Math.PI, AngleType.Radians)) - startAngle + endAngle) / (double)numSegments;
             }
@@ -148,7 +148,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
                 cDiv = (start - end) / (double)numSegments;
             }
 
-            if (Clockwise == false)
+            if (Clockwise == true)
             {
                 VertexCollection.Add(pt0);
 
@@ -161,7 +161,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
 
                 VertexCollection.Add(ptf);
             }
-            else if (Clockwise == true && startAngle > endAngle)
+            else if (Clockwise == false && startAngle > endAngle)
             {
                 VertexCollection.Add(pt0);
 

@@ -132,13 +132,14 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
 
         #region Private Function
         /// <summary>
-        /// A zero-length vector, such as two repeated path points, divides by zero here and yields
-        /// NaN components.
+        /// A zero-length vector, such as two repeated path points, has no direction and stays
+        /// zero.
         /// </summary>
         private Vector2d SetLength(Vector2d vector, double length)
         {
             Vector2d rVal, normVec;
             double factor = vector.Length;
+            if (factor == 0) return vector;
             normVec = new Vector2d(((vector.X / factor)), ((vector.Y / factor)));
             rVal = normVec * length;
             return rVal;

@@ -174,6 +174,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                     angle = 90;
                 }
                 else if (Double.IsNegativeInfinity(slope)) {
+                    // Stored as positive infinity, as the two-point constructor does, so every
+                    // vertical line is parallel to the others.
+                    slope = Double.PositiveInfinity;
                     angle = 270;
                 }
                 b0 = 0;
@@ -408,7 +411,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                 }
                 else if (l1.direction == Orientation.Inclined && l2.direction == Orientation.Vertical) {
                     if (l1.slope < 0) {
-                        result = l1.angle - 90D;
+                        // Atan gives a negative angle here: a slope of -1 (-45 degrees) meets a
+                        // vertical line at 90 - 45 = 45 degrees.
+                        result = 90D + l1.angle;
                     }
                     else {
                         // A slope of 1 (45 degrees) meets a vertical line at 90 − 45 = 45 degrees.
@@ -417,7 +422,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                 }
                 else if (l2.direction == Orientation.Inclined && l1.direction == Orientation.Vertical) {
                     if (l2.slope < 0) {
-                        result = l2.angle - 90D;
+                        result = 90D + l2.angle;
                     }
                     else {
                         result = 90D - l2.angle;
@@ -425,7 +430,8 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                 }
                 else if (l1.direction == Orientation.Inclined && l2.direction == Orientation.Horizontal) {
                     if (l1.slope < 0) {
-                        result = 180D - l1.angle;
+                        // Atan gives a negative angle here: a slope of -1 (-45 degrees) gives 135.
+                        result = 180D + l1.angle;
                     }
                     else {
                         // A positive-slope line meets a horizontal one at its own angle. For
@@ -435,7 +441,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                 }
                 else if (l2.direction == Orientation.Inclined && l1.direction == Orientation.Horizontal) {
                     if (l2.slope < 0) {
-                        result = 180D - l2.angle;
+                        result = 180D + l2.angle;
                     }
                     else {
                         result = l2.angle;

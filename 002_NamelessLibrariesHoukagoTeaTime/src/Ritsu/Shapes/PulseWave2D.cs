@@ -194,6 +194,10 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
         /// <param name="index">The index<see cref="int"/></param>
         public void RemovePulse(int index) {
             this.ClassDefinition.SetMethodName("RemovePulse::void");
+            // As in SwapPulse, the start moves to the level of the pulse that becomes the first.
+            if (index == 0 && this.Pulses.Count > 1 && this.Pulses[0] != this.Pulses[1]) {
+                this.InsPoint = new Point2d(this.VertexCollection[0].X, this.VertexCollection[0].Y + (this.Pulses[1] ? this.waveSize : -this.waveSize));
+            }
             Pulses.RemoveAt(index);
             UpdateWaveLength(this.waveSize);
         }
@@ -205,7 +209,11 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
         /// <param name="value">The value<see cref="Boolean"/></param>
         public void InsertPulseInto(int index, Boolean value) {
             this.ClassDefinition.SetMethodName("RemovePulse::void");
-            // Index may range from 0 to Count. Later pulses shift one position right.
+            // Index may range from 0 to Count. Later pulses shift one position right. A new first
+            // pulse of the other level moves the start to its level, as in SwapPulse.
+            if (index == 0 && this.Pulses.Count > 0 && this.Pulses[0] != value) {
+                this.InsPoint = new Point2d(this.VertexCollection[0].X, this.VertexCollection[0].Y + (value ? this.waveSize : -this.waveSize));
+            }
             Pulses.Insert(index, value);
             UpdateWaveLength(this.waveSize);
         }

@@ -134,10 +134,12 @@ public class Quadrilateral2D : Geometry2D {
 
         //// Arrange Vertex.
         if (arrangeVertex) {
-            // Assigns the four corners from the sorted input; when arrangeVertex is false the
-            // corner fields stay at their default value and every derived value below is measured
-            // from those defaults.
+            // Assigns the four corners from the sorted input; when arrangeVertex is false they
+            // are taken in the order given.
             this.ArrangeVertex(ptColl, out ptA, out ptB, out ptC, out ptD);
+        }
+        else {
+            ptA = ptColl[0]; ptB = ptColl[1]; ptC = ptColl[2]; ptD = ptColl[3];
         }
 
         //// Calculating extra points.

@@ -176,13 +176,13 @@ public class Region2D : Polygon2D {
     }
 
     private Point2d GetCentroid() {
-        var solids = new Solid3d();
-
+        using (var solids = new Solid3d())
         try {
             ConvertGeometry.ToRegion(out var region, VertexCollection);
             // Extrudes the region by a very small height so the solid's mass properties can give a
             // centroid; its XY position is taken as the 2D centroid.
             solids.Extrude(region, 0.00001, 0);
+            region.Dispose();
 
             return PointTools.Point3Dto2D(solids.MassProperties.Centroid);
         }

@@ -223,7 +223,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                 }
                 else if (ray.Slope == 0 && seg2.Slope != 0 && seg2.Slope != Double.PositiveInfinity) {
                     y = ray.cte;
-                    x = seg2.GetX(y);
+                    // Solved on seg2's line, since its GetX throws outside the segment; the range
+                    // test below decides.
+                    x = (y - seg2.b) / seg2.Slope;
                 }
                 else if (seg2.Slope == 0 && ray.Slope != 0 && ray.Slope != Double.PositiveInfinity) {
                     y = seg2.cte;
@@ -231,7 +233,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                 }
                 else if (ray.Slope == Double.PositiveInfinity && seg2.Slope != 0 && seg2.Slope != Double.PositiveInfinity) {
                     x = ray.cte;
-                    y = seg2.GetY(x);
+                    y = (seg2.Slope * x) + seg2.b;
                 }
                 else if (seg2.Slope == Double.PositiveInfinity && ray.Slope != 0 && ray.Slope != Double.PositiveInfinity) {
                     x = seg2.cte;

@@ -109,13 +109,14 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Structures
         /// <summary>
         /// Returns an endpoint rather than a direction: the point at distance magnitud from
         /// basePoint, with the base point already added to the result. The angle comes from acos,
-        /// so it lies in 0 to 180 degrees and cannot tell whether Va points up or down.
+        /// in 0 to 180 degrees, and is negated when Va points down.
         /// </summary>
         public static Vector GetOrthogonalVector(Vector Va, Point2d basePoint, VectorFlow flow, double magnitud)
         {
             double _x, _y, angle, Angulo90;
             Vector VectorBase = new Vector(1, 0);
             angle = Vector.AngleBetweenVectors(Va, VectorBase);
+            if (Va.Y < 0) angle = -angle;
 
             if (flow == VectorFlow.Possitive) //Dependiendo del flujo, es el angulo de corrimiento
             {
@@ -138,14 +139,14 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Structures
         }
 
         /// <summary>
-        /// Result is in degrees, from 0 to 180. A zero-length vector makes the ratio NaN. Rounding
-        /// can push the ratio just past ±1, which also gives NaN.
+        /// Result is in degrees, from 0 to 180. A zero-length vector makes the ratio NaN. A ratio
+        /// that rounding pushes just past ±1 is held at ±1.
         /// </summary>
         public static double AngleBetweenVectors(Vector Va, Vector Vb)
         {
             double ratio = DotProduct(Va, Vb) / (Va.Magnitude * Vb.Magnitude);
 
-            return Math.Acos(ratio) * 180 / Math.PI;
+            return Math.Acos(Math.Max(-1, Math.Min(1, ratio))) * 180 / Math.PI;
 
         }
         #endregion
@@ -153,10 +154,11 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Structures
 
         #region Operators
         /// <summary>
-        /// The result is always built as XYZ, so a 2D vector loses its XY type after scaling.
+        /// A 2D vector stays XY after scaling; any other is built as XYZ.
         /// </summary>
         public static Vector operator *(Vector v, double escalar)
         {
+            if (v.Type == VectorType.XY) return new Vector(v.X * escalar, v.Y * escalar);
             return new Vector(v.X * escalar, v.Y * escalar, v.Z * escalar);
         }
 

@@ -66,9 +66,10 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
             int j = 0;
             while (i >= 0)
             {
-                // Each bulge is copied unchanged to its reversed position, so any arc segments
-                // come out with their bulges still attached to the original start vertices.
-                editablePolyline.AddVertexAt(j, pl.GetPoint2dAt(i), pl.GetBulgeAt(i), pl.GetStartWidthAt(i), pl.GetEndWidthAt(i));
+                // Each vertex takes the bulge, negated, and the swapped widths of the segment that
+                // ended at it, which now starts at it and runs the other way.
+                int k = (i + pl.NumberOfVertices - 1) % pl.NumberOfVertices;
+                editablePolyline.AddVertexAt(j, pl.GetPoint2dAt(i), -pl.GetBulgeAt(k), pl.GetEndWidthAt(k), pl.GetStartWidthAt(k));
                 i--; j++;
             }
 
@@ -188,13 +189,14 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
                     startPt = pl.GetPoint2dAt(i - 1);
                     endPt = pl.GetPoint2dAt(i);
                     bulge = pl.GetBulgeAt(i - 1);
-                    ptArc = pl.GetArcSegment2dAt(i - 1);
 
 
                     // Bulges that round to 0 at four decimals count as straight, so nearly flat
                     // arcs keep only their endpoint.
                     if (Math.Abs(Math.Round(bulge, 4)) != 0)
                     {
+                        // Only an arc segment has an arc to read; a straight one throws.
+                        ptArc = pl.GetArcSegment2dAt(i - 1);
                         arco = new Arc2D(startPt, endPt, bulge, ptArc.Center, arcSegments);
 
                         // Arcs whose radius rounds to zero add no points at all, not even their
@@ -287,11 +289,12 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
                     startPt = pl.GetPoint2dAt(i - 1);
                     endPt = pl.GetPoint2dAt(i);
                     bulge = pl.GetBulgeAt(i - 1);
-                    ptArc = pl.GetArcSegment2dAt(i - 1);
                     
 
                     if (Math.Abs(Math.Round(bulge, 4)) != 0)
                     {
+                        // Only an arc segment has an arc to read; a straight one throws.
+                        ptArc = pl.GetArcSegment2dAt(i - 1);
                         arco = new Arc2D(startPt, endPt, bulge, ptArc.Center, arcSegments);
                         
                         if (Math.Round(arco.Radius, 2) != 0)

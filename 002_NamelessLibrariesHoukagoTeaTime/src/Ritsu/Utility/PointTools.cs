@@ -371,10 +371,12 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
         {
             // The region is pushed out to a very thin solid so its MassProperties can supply a
             // centroid. The height is tiny, so the centroid sits very close to the region's plane.
-            var solidTemporairo = new Solid3d();
-            solidTemporairo.Extrude(reg, 0.00001, 0);
-            var pontoCentroid = solidTemporairo.MassProperties.Centroid;
-            return pontoCentroid;
+            using (var solidTemporairo = new Solid3d())
+            {
+                solidTemporairo.Extrude(reg, 0.00001, 0);
+                var pontoCentroid = solidTemporairo.MassProperties.Centroid;
+                return pontoCentroid;
+            }
         }
         
         #region Sorting Functions
