@@ -25,10 +25,11 @@ namespace LANTANIA.Tests
         [Fact]
         public void ActualizaCuvManualWritesThePickedTexts()
         {
-            string printed = Cad.Run("captura.dwg", "ACTUALIZA_CUV_MANUAL\n20\nACTUALIZA_CUV_MANUAL\n40\n30 50\n", out string[] drawing);
+            string printed = Cad.Run("captura.dwg", "ACTUALIZA_CUV_MANUAL\n20\nACTUALIZA_CUV_MANUAL\n40\n30 50\nACTUALIZA_CUV_MANUAL\n41\n11 51\n", out string[] drawing);
             Assert.Contains("Error: Esa polilinea no es de la capa SMB_CONSTRUCCIONES", printed);
             Assert.Contains("Campo: CUV -> Valor: CUV-001", printed);
             Assert.Equal("OD SMB_CONSTRUCCIONES 40 \"CUV-001\" \"1\" \"\"", Cad.Line(drawing, "OD SMB_CONSTRUCCIONES 40"));
+            Assert.Equal("OD SMB_CONSTRUCCIONES 41 \"\" \"\" \"\"", Cad.Line(drawing, "OD SMB_CONSTRUCCIONES 41"));
         }
 
         [Fact]

@@ -177,11 +177,12 @@ namespace LanvoTro.LANTANIA
                         new TypedValue((int)DxfCode.Operator, "and>")
                     });
 
-                    // lstTags is read at indexes 0 and 1, so exactly two texts are expected. The
-                    // layer of the first one decides which text is the CUV and which is the lot
-                    // number, so they can be picked in either order.
-                    if (Selector.Entities("Selecciona la Clave Unica de Vivienda (CUV) seguida del Numero de Lote [CUV|NUM_LOTE]:", "", SelectionType.OnScreen, out List<DBText> lstTags))
+                    // Only texts on the CUV and lot number layers are taken, and exactly two of
+                    // them, read at indexes 0 and 1. The layer of the first one decides which text
+                    // is the CUV and which is the lot number, so they can be picked in either order.
+                    if (Selector.Entities("Selecciona la Clave Unica de Vivienda (CUV) seguida del Numero de Lote [CUV|NUM_LOTE]:", filter, out List<Entity> lstSelected) && lstSelected.Count == 2)
                     {
+                        List<DBText> lstTags = lstSelected.Cast<DBText>().ToList();
                         if (lstTags[0].Layer == LAYER_CUVS)
                         {
                             textoCUV = lstTags[0].TextString;
@@ -320,7 +321,7 @@ namespace LanvoTro.LANTANIA
 
         /// <summary>
         /// NoUndoMarker keeps this command from adding its own undo mark. Validation is switched on
-        /// after the run, so it applies to later runs of BPolyCMD on this instance.
+        /// after the run and kept in the drawing, so it applies to later runs of BPolyCMD.
         /// </summary>
         [CommandMethod("CREAR_LOTES", CommandFlags.NoUndoMarker)]
         public void Boundary()

@@ -58,7 +58,8 @@ namespace LanvoTro.LANTANIA.Map
                 return false;
             }
             Table odTable = mMapProj.ODTables[tableName];
-            using (Records records = mMapProj.ODTables.GetObjectRecords(0, entId, OpenMode.OpenForWrite, false))
+            // Only this table's records are read, so the field definitions match them.
+            using (Records records = odTable.GetObjectTableRecords(0, entId, OpenMode.OpenForWrite, false))
             {
                 // An entity with no records is not an error: the result is true with an empty set.
                 if (records.Count == 0)
