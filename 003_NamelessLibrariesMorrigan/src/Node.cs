@@ -216,9 +216,10 @@ namespace Nameless.Libraries.Morrigan
         {
             if (!IsReadOnly)
             {
-                // Clearing only drops the array; the old children keep their parent and index.
+                // The old children are let go: they lose their parent and index.
                 if (Type != NodeType.Leaf)
                 {
+                    foreach (Node child in Children) { child.parent = null; child.index = -1; }
                     Children = new Node[0];
                 }
             } else

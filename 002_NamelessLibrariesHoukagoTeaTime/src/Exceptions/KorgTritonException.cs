@@ -12,7 +12,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Exceptions {
 
         #region Private class constants
 
-        private const string Namespace = "Nameless.Libraries.HoukagoTeaTime";
+        private const string Namespace = "Nameless.Libraries.HoukagoTeaTime.Exceptions";
         private const string ClassName = "KorgTritonException";
         private const string Version = "2.0.0";
 

@@ -723,7 +723,8 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
 
             // Data is replaced, not appended: earlier values in the Xrecord are lost. An empty
             // paramValue array leaves the Xrecord with an empty buffer.
-            xRecordInst.Data = new ResultBuffer(typedData.ToArray());
+            using (ResultBuffer resBuf = new ResultBuffer(typedData.ToArray()))
+                xRecordInst.Data = resBuf;
             currentDoc.Editor.WriteMessage("\n{0}", Errors.NewDataAddedXrecord);
 
             return new EmptyMio();
@@ -751,7 +752,8 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
             }
 
             // This replaces any data already in the Xrecord.
-            xRecordInst.Data = new ResultBuffer(typedData.ToArray());
+            using (ResultBuffer resBuf = new ResultBuffer(typedData.ToArray()))
+                xRecordInst.Data = resBuf;
             currentDoc.Editor.WriteMessage("\n{0}", Errors.NewDataAddedXrecord);
 
             return new EmptyMio();
@@ -828,7 +830,8 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
                 // Assigning XData replaces this application's previous XData on the entity rather
                 // than appending to it. Calling twice with the same regAppName keeps only the
                 // second set of values.
-                entity.XData = new ResultBuffer(typedData.ToArray());
+                using (ResultBuffer resBuf = new ResultBuffer(typedData.ToArray()))
+                    entity.XData = resBuf;
 
                 currentDoc.Editor.WriteMessage("\n{0}", Errors.NewDataAddedXData);
             }

@@ -93,7 +93,10 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
 
             minPoint = new Point2d(((minPoint.X - tmid_x) * (factor)) + tmid_x, ((minPoint.Y - tmid_y) * (factor)) + tmid_y);
             maxPoint = new Point2d(((maxPoint.X - tmid_x) * (factor)) + tmid_x, ((maxPoint.Y - tmid_y) * (factor)) + tmid_y);
-
+            VertexCollection[0] = minPoint;
+            VertexCollection[1] = new Point2d(maxPoint.X, minPoint.Y);
+            VertexCollection[2] = maxPoint;
+            VertexCollection[3] = new Point2d(minPoint.X, maxPoint.Y);
         }
         /// <summary>
         /// This method performs an IncreaseScale for the current <see cref="BoundingBox2D"/> object by the amount in the <paramref name="factor"/> parameter.
@@ -105,9 +108,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
             double tmid_x = this.midPoint.X;
             double tmid_y = this.midPoint.Y;
 
-            minPoint = new Point2d(((minPoint.X - tmid_x) * (factor)) + tmid_x, ((minPoint.Y - tmid_y) * (factor)) + tmid_y);
-            maxPoint = new Point2d(((maxPoint.X - tmid_x) * (factor)) + tmid_x, ((maxPoint.Y - tmid_y) * (factor)) + tmid_y);
-            return new BoundingBox2D(minPoint, maxPoint);
+            Point2d scaledMin = new Point2d(((minPoint.X - tmid_x) * (factor)) + tmid_x, ((minPoint.Y - tmid_y) * (factor)) + tmid_y);
+            Point2d scaledMax = new Point2d(((maxPoint.X - tmid_x) * (factor)) + tmid_x, ((maxPoint.Y - tmid_y) * (factor)) + tmid_y);
+            return new BoundingBox2D(scaledMin, scaledMax);
         }
         /// <summary>
         /// Empty lists give both points at the origin.

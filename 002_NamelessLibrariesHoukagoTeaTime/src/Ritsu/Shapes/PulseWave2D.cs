@@ -268,9 +268,8 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes {
                 return puldef.PulseListDefinition;
             }
             catch (System.Exception) {
-                // Any failure in PulseWaveDefinition yields an empty list instead of propagating
-                // the exception.
-                return new List<bool>();
+                // Any failure in PulseWaveDefinition is reported as a polyline that is not a pulse.
+                throw new Exceptions.JulietException(Messages.Errors.PolylineIsNotAPulse);
             }
         }
 
