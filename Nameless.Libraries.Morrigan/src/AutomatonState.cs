@@ -1,5 +1,4 @@
 using Nameless.Libraries.Yggdrasil.Lilith;
-using Nameless.Libraries.Morrigan;
 
 namespace Nameless.Libraries.Morrigan
 {
@@ -20,7 +19,7 @@ namespace Nameless.Libraries.Morrigan.Structures
     /// <summary>
     /// A generic automaton state.
     /// </summary>
-    public class AutomatonState<B>
+    public class AutomatonState<T>
     {
         private const string NAMESPACE = "Nameless.Libraries.Morrigan.Structures";
         private const string CLASSNAME = "AutomatonState";
@@ -41,7 +40,7 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// </summary>
         /// <param name="token"></param>
         /// <returns></returns>
-        public delegate int Transition(B token);
+        public delegate int Transition(T token);
 
         //Private variables
         private int index;
@@ -92,9 +91,9 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// Ejecuta una acción con los parámetros dados.
         /// </summary>
         /// <returns>Nuevo estado en base a la transición.</returns>
-        public int Run(B token)
+        public int Run(T token)
         {
-            ClassDefinition.SetMethodName("Run:B");
+            ClassDefinition.SetMethodName("Run:T");
             try
             {
                 // The returned value is the index of the next state, looked up in the automaton's

@@ -7,7 +7,7 @@ namespace Nameless.Libraries.Morrigan.Structures
     /// <summary>
     /// A generic finite state automaton.
     /// </summary>
-    public class Automaton<B>
+    public class Automaton<T>
     {
         private const string NAMESPACE = "Nameless.Libraries.Morrigan.Structures";
         private const string CLASSNAME = "Automaton";
@@ -27,13 +27,13 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// <summary>
         /// GET. The index of states and their respective transition functions.
         /// </summary>
-        public Dictionary<int, AutomatonState<B>> MatrixTransition
+        public Dictionary<int, AutomatonState<T>> MatrixTransition
         {
             get { return matrixTransition; }
         }
 
         // The states index and their respective transition functions
-        private Dictionary<int, AutomatonState<B>> matrixTransition;
+        private Dictionary<int, AutomatonState<T>> matrixTransition;
         private List<string> err;
         /// <summary>
         /// GET. The list of exceptions generated during execution.
@@ -47,11 +47,11 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// Constructor del automata.
         /// </summary>
         /// <param name="InitialState">Initial state.</param>
-        public Automaton(AutomatonState<B> InitialState , string errorStateMsg)
+        public Automaton(AutomatonState<T> InitialState , string errorStateMsg)
         {
             clDef = new NamelessDefinition(NAMESPACE, CLASSNAME, VERSION);
             clDef.SetMethodName("Automaton()::Constructor");
-            matrixTransition = new Dictionary<int, AutomatonState<B>>();
+            matrixTransition = new Dictionary<int, AutomatonState<T>>();
 
             // Insert the initial state and the error state.
             InitialState.Type = StateType.Start;
@@ -60,7 +60,7 @@ namespace Nameless.Libraries.Morrigan.Structures
             Add(InitialState);
             // The error state always has index -1 and uses ErrorTransaction, which keeps returning
             // -1.
-            AutomatonState<B> errState = new AutomatonState<B>(-1 , new AutomatonState<B>.Transition(ErrorTransaction) , errorStateMsg , ERRORSTATE);
+            AutomatonState<T> errState = new AutomatonState<T>(-1 , ErrorTransaction , errorStateMsg , ERRORSTATE);
             errState.Type = StateType.Error;
             // Add lets index -1 through to Dictionary.Add, so adding a second state with index -1
             // throws instead of replacing.
@@ -73,7 +73,7 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// Inserta un estado en la tabla de estados y sus transiciones.
         /// </summary>
         /// <param name="state">Estado a insertar</param>
-        public void Add(AutomatonState<B> state)
+        public void Add(AutomatonState<T> state)
         {
             // Evitando un estado duplicado..
             if (matrixTransition.ContainsKey(state.Index) && state.Index != -1)
@@ -90,14 +90,14 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// Runs the automaton checking the token list.
         /// </summary>
         /// <param name="TokenList">The list of tokens to check.</param>
-        public void Evaluate(params B[] TokenList)
+        public void Evaluate(params T[] TokenList)
         {
             // Runs always start at state 0, not at whatever state was marked Start.
             int nextState = 0;
-            AutomatonState<B> state;
+            AutomatonState<T> state;
             
             // read all different tokens given
-            foreach (B token in TokenList)
+            foreach (T token in TokenList)
             {
                 try
                 {
@@ -138,7 +138,7 @@ namespace Nameless.Libraries.Morrigan.Structures
         /// </summary>
         /// <param name="token">The token that caused the error.</param>
         /// <returns>Error state index.</returns>
-        public virtual int ErrorTransaction(B token)
+        public virtual int ErrorTransaction(T token)
         {
             return -1;
         }

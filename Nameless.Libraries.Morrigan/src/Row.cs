@@ -71,7 +71,7 @@ namespace Nameless.Libraries.Morrigan
         }
 
         /// <summary>
-        /// Reiniicia la fila con los datos.
+        /// Reinicia la fila con los datos.
         /// </summary>
         /// <param name="Columns">Lista de columnas a las que apunta la tabla.</param>
         /// <param name="data">Nueva información que se va a insertar en la fila.</param>
