@@ -7,10 +7,9 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Structures
         #region Private Fields
 
         /// <summary>
-        /// Despite its name this holds the degrees per radian, about 57.2958; multiplying converts
-        /// radians to degrees.
+        /// The degrees per radian, about 57.2958; multiplying converts radians to degrees.
         /// </summary>
-        private const double radian = (double)(180 / Math.PI);
+        private const double degreesPerRadian = 180 / Math.PI;
 
         private double ang;
 
@@ -20,7 +19,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Structures
 
         public double AsRadians => ang;
 
-        public double AsDegree => (double)(ang * radian);
+        public double AsDegree => (double)(ang * degreesPerRadian);
 
         #endregion Public Properties
 
@@ -31,7 +30,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Structures
             if (definedAs == AngleType.Degree)
             {
                 // Any value not marked Degree is stored as radians, e.g. 180 degrees becomes π.
-                ang = (double)(val / radian);
+                ang = val / degreesPerRadian;
             }
             else
             {

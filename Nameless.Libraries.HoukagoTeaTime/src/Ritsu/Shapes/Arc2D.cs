@@ -10,7 +10,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
     {
         #region Private Constant Fields
         private const string _Namespace = "Nameless.Libraries.HoukagoTeaTime.Ritsu";
-        private const string _ClassName = "Line2D";
+        private const string _ClassName = "Arc2D";
         private const string _Version = "1.0.0"; 
         #endregion
         #region Private Variables
@@ -90,7 +90,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
 
             if (yDiff == 0 && xDiff > 0)
             {
-                rVal = new Angle((double)0, AngleType.Radians);
+                rVal = new Angle(0, AngleType.Radians);
             }
             else if (yDiff == 0 && xDiff < 0)
             {
@@ -137,15 +137,15 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Shapes
             // the remainder of a full turn.
             if (Clockwise == true && startAngle < endAngle)
             {
-                cDiv = ((new Angle(2 * System.Math.PI, AngleType.Radians)) - (end - startAngle)) / (double)numSegments;
+                cDiv = ((new Angle(2 * System.Math.PI, AngleType.Radians)) - (end - startAngle)) / numSegments;
             }
             else if (Clockwise == false && startAngle > endAngle)
             {
-                cDiv = ((new Angle(2 * System.Math.PI, AngleType.Radians)) - startAngle + endAngle) / (double)numSegments;
+                cDiv = ((new Angle(2 * System.Math.PI, AngleType.Radians)) - startAngle + endAngle) / numSegments;
             }
             else
             {
-                cDiv = (start - end) / (double)numSegments;
+                cDiv = (start - end) / numSegments;
             }
 
             if (Clockwise == true)

@@ -15,7 +15,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio.Structures
     /// </summary>
     public class EntityUpdater
     {
-        private const string _Namespace = "Nameless.Libraries.HokagoTeaTime.Mio";
+        private const string _Namespace = "Nameless.Libraries.HoukagoTeaTime.Mio";
         private const string _ClassName = "EntityUpdater";
         private const string _Version = "1.0.0";
         private NamelessDefinition _classDefinition;

@@ -15,7 +15,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio.Structures
     /// </summary>
     public class EntityData : IFormattable
     {
-        private const string _Namespace = "Nameless.Libraries.HokagoTeaTime.Mio";
+        private const string _Namespace = "Nameless.Libraries.HoukagoTeaTime.Mio";
         private const string _ClassName = "EntityData";
         private const string _Version = "1.1.0";
         #region Fields

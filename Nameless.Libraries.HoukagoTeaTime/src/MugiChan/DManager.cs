@@ -23,7 +23,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
         /// <summary>
         /// The Class Namespace
         /// </summary>
-        private const string Namespace = "Nameless.Libraries.HokagoTeaTime.MugiChan";
+        private const string Namespace = "Nameless.Libraries.HoukagoTeaTime.MugiChan";
 
         /// <summary>
         /// The Class Name
@@ -366,7 +366,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
 
             try
             {
-                TransactionMoment<ObjectId, List<object>> extractXDataTpValuesMoment = new TransactionMoment<ObjectId, List<object>>(ExtractXDaTaTpValuesTransactionMoment, Errors.ErrorReadingXData);
+                TransactionMoment<ObjectId, List<object>> extractXDataTpValuesMoment = new TransactionMoment<ObjectId, List<object>>(ExtractXDataTpValuesTransactionMoment, Errors.ErrorReadingXData);
 
                 // The returned list begins with the application name entry, when XData exists.
                 result = extractXDataTpValuesMoment.Run(enityId);
@@ -575,7 +575,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
             {
                 if (DManager.IsDictionaryKeyIsValid(xRecordName))
                 {
-                    TransactionMoment<object, bool> xRecordExistMoment = new TransactionMoment<object, bool>(xRecordExistTransactionMoment, Errors.VerifyingExistance);
+                    TransactionMoment<object, bool> xRecordExistMoment = new TransactionMoment<object, bool>(XRecordExistTransactionMoment, Errors.VerifyingExistance);
 
                     // This is true when any entry has this key, whatever its type.
                     result = xRecordExistMoment.Run(xRecordName, parentDictionaryId);
@@ -640,25 +640,25 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
 
             // ObjectId.GetObject opens the object through the current top transaction, so it must
             // run inside one.
-            DBDictionary rootDicId = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
+            DBDictionary rootDic = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
             // If the key already exists, the existing id is returned and nothing is written. The
             // entry under that name may not be a dictionary.
-            if (!rootDicId.Contains(dictionaryName))
+            if (!rootDic.Contains(dictionaryName))
             {
-                DBDictionary newDicId = new DBDictionary();
+                DBDictionary newDic = new DBDictionary();
                 // The parent is opened for read and upgraded only when a new entry is needed, so
                 // existing keys never need write access.
-                rootDicId.UpgradeOpen();
-                rootDicId.SetAt(dictionaryName, newDicId);
+                rootDic.UpgradeOpen();
+                rootDic.SetAt(dictionaryName, newDic);
                 // The new object has to be added to the transaction after SetAt gives it an owner,
                 // so it is committed or aborted with the transaction.
-                tr.AddNewlyCreatedDBObject(newDicId, true);
-                result = newDicId.ObjectId;
+                tr.AddNewlyCreatedDBObject(newDic, true);
+                result = newDic.ObjectId;
                 currentDoc.Editor.WriteMessage("\n{0}{1}", Errors.NewDictionaryAdded, dictionaryName);
             }
             else
             {
-                result = rootDicId.GetAt(dictionaryName);
+                result = rootDic.GetAt(dictionaryName);
             }
 
             return result;
@@ -674,14 +674,14 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
             string xrecordName = (string)dictionaryData[0];
             ObjectId parentDictionaryId = (ObjectId)dictionaryData[1];
 
-            DBDictionary rootDicId = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
+            DBDictionary rootDic = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
             // As with dictionaries, an existing key returns its current id, even when that entry
             // is not an Xrecord.
-            if (!rootDicId.Contains(xrecordName))
+            if (!rootDic.Contains(xrecordName))
             {
                 Xrecord xrecord = new Xrecord();
-                rootDicId.UpgradeOpen();
-                rootDicId.SetAt(xrecordName, xrecord);
+                rootDic.UpgradeOpen();
+                rootDic.SetAt(xrecordName, xrecord);
                 // The new Xrecord is registered with the transaction after it is owned by the
                 // parent dictionary.
                 tr.AddNewlyCreatedDBObject(xrecord, true);
@@ -690,7 +690,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
             }
             else
             {
-                result = rootDicId.GetAt(xrecordName);
+                result = rootDic.GetAt(xrecordName);
             }
 
             return result;
@@ -946,7 +946,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
         /// <param name="currentDoc">The current doc.</param>
         /// <param name="tr">The tr.</param>
         /// <param name="entityData">The entity ID.</param>
-        private static List<object> ExtractXDaTaTpValuesTransactionMoment(Document currentDoc, Transaction tr, params ObjectId[] entityData)
+        private static List<object> ExtractXDataTpValuesTransactionMoment(Document currentDoc, Transaction tr, params ObjectId[] entityData)
         {
             List<object> result = new List<object>();
             ObjectId entityID = entityData[0];
@@ -978,13 +978,13 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
             string xrecordName = (string)dictionaryData[0];
             ObjectId parentDictionaryId = (ObjectId)dictionaryData[1];
 
-            DBDictionary rootDicId = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
+            DBDictionary rootDic = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
 
             // A missing key gives ObjectId.Null instead of an exception, so callers must check
             // IsNull.
-            if (rootDicId.Contains(xrecordName))
+            if (rootDic.Contains(xrecordName))
             {
-                result = rootDicId.GetAt(xrecordName);
+                result = rootDic.GetAt(xrecordName);
             }
 
             return result;
@@ -1031,13 +1031,13 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
             string rootDictionaryNameOrKey = (string)dictionaryData[0];
             ObjectId parentDictionaryId = (ObjectId)dictionaryData[1];
 
-            DBDictionary rootDicId = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
+            DBDictionary rootDic = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
             // Removal reports success whether or not the key was present. A true result does not
             // mean anything was removed.
-            if (rootDicId.Contains(rootDictionaryNameOrKey))
+            if (rootDic.Contains(rootDictionaryNameOrKey))
             {
-                rootDicId.UpgradeOpen();
-                rootDicId.Remove(rootDictionaryNameOrKey);
+                rootDic.UpgradeOpen();
+                rootDic.Remove(rootDictionaryNameOrKey);
                 result = true;
             }
             else
@@ -1061,12 +1061,12 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
             ObjectId dictionaryId = dictionaryData[0];
             ObjectId parentDictionaryId = dictionaryData[1];
 
-            DBDictionary rootDicId = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
+            DBDictionary rootDic = (DBDictionary)parentDictionaryId.GetObject(OpenMode.ForRead);
             // Same rule as the name-based overload: true whether or not the id was found.
-            if (rootDicId.Contains(dictionaryId))
+            if (rootDic.Contains(dictionaryId))
             {
-                rootDicId.UpgradeOpen();
-                rootDicId.Remove(dictionaryId);
+                rootDic.UpgradeOpen();
+                rootDic.Remove(dictionaryId);
                 result = true;
             }
             else
@@ -1124,7 +1124,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
         /// Xes the record exist transaction moment.
         /// </summary>
         /// <param name="xRecordData">The X record data.</param>
-        private static bool xRecordExistTransactionMoment(Document currentDoc, Transaction tr, params object[] xRecordData)
+        private static bool XRecordExistTransactionMoment(Document currentDoc, Transaction tr, params object[] xRecordData)
         {
             bool result = false;
             string dictionaryKey = (string)xRecordData[0];

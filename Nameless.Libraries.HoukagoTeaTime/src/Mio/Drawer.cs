@@ -644,7 +644,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio
             hatch.SetHatchPattern(HatchPatternType.PreDefined, "SOLID");
             // Only the color index is copied to the hatch, so the hatch keeps the ACI number and
             // none of the other color data.
-            hatch.ColorIndex = (short)color.ColorIndex;
+            hatch.ColorIndex = color.ColorIndex;
 
             // The hatch is appended and registered with the transaction before Associative is set
             // and the loop is added, so it is already in the database when it is linked to its
