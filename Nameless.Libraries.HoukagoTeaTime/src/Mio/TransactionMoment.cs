@@ -14,7 +14,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio
     /// exception handling so that when there is an exception with a modification, it throws an exception
     /// immediately so it can be caught and so the developer knows where the problem is.
     /// </summary>
-    public class TransactionMoment<A, B>
+    public class TransactionMoment<TParameter, TResult>
     {
         #region Private Constant Fields
         private const string Namespace = "Nameless.Libraries.HoukagoTeaTime.Mio";
@@ -28,7 +28,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio
 
         #region Private Fields
         private string romioMioExcMsg;
-        private TransactionMoment<A, B>.ActionTransaction trAction;
+        private ActionTransaction trAction;
         #endregion
 
         #region Delegates
@@ -37,8 +37,8 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio
         /// </summary>
         /// <param name="tr">This is the current <see cref="Transaction"/> object that is currently being used in AutoCAD</param>
         /// <param name="trParameters">These are the parameters that are going to be used in the <c>try/catch/finally</c> exception handling clause.</param>
-        /// <returns>Returns an object <typeparamref name="B"/> that you require to return from the method that you surround in this <c>try...catch...finally</c> clause.</returns>
-        public delegate B ActionTransaction(Document doc, Transaction tr, params A[] trParameters);
+        /// <returns>Returns an object <typeparamref name="TResult"/> that you require to return from the method that you surround in this <c>try...catch...finally</c> clause.</returns>
+        public delegate TResult ActionTransaction(Document doc, Transaction tr, params TParameter[] trParameters);
         #endregion
 
         #region Public Properties
@@ -68,11 +68,11 @@ namespace Nameless.Libraries.HoukagoTeaTime.Mio
         /// This method runs the code within the action delegate inside <c>try/catch/finally</c> exception handling clause.
         /// </summary>
         /// <param name="trParameters">These are the parameters that are going to be used in the <c>try/catch/finally</c> exception handling clause.</param>
-        /// <returns>Returns an object <typeparamref name="B"/> that you require to return from the method that you surround in this <c>try...catch...finally</c> clause.</returns>
-        public B Run(params A[] trParameters)
+        /// <returns>Returns an object <typeparamref name="TResult"/> that you require to return from the method that you surround in this <c>try...catch...finally</c> clause.</returns>
+        public TResult Run(params TParameter[] trParameters)
         {
-            ClassDefinition.SetMethodName("Run(params A[] trParameters):B");
-            B rVal = default(B);
+            ClassDefinition.SetMethodName("Run(params TParameter[] trParameters):TResult");
+            TResult rVal = default(TResult);
             // The active document is read on every call, so the transaction always targets
             // whichever drawing is in front when Run is called, not when the instance was built.
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
