@@ -295,7 +295,7 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
         {
             get
             {
-                return Color.FromColorIndex(ColorMethod.ByAci, (short)5);
+                return Color.FromColorIndex(ColorMethod.ByAci, 5);
             }
         }
         #endregion
@@ -332,9 +332,9 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                 {
                     #region OldCode
                     Point3d mid = PointTools.GetMidPoint(ents[i].GeometricExtents.MinPoint, ents[i].GeometricExtents.MaxPoint);
-                    Point2d upPoint = new Point2d(mid.X - RADIUS, mid.Y - (RADIUS / 2.0));
-                    Point2d lowPoint = new Point2d(mid.X + RADIUS, mid.Y + (RADIUS / 2.0));
-                    ObjectIdCollection blks = NewBPoly(mid, ents[i], Color.FromColorIndex(ColorMethod.ByAci, (short)1));
+                    Point2d lowerLeft = new Point2d(mid.X - RADIUS, mid.Y - (RADIUS / 2.0));
+                    Point2d upperRight = new Point2d(mid.X + RADIUS, mid.Y + (RADIUS / 2.0));
+                    ObjectIdCollection blks = NewBPoly(mid, ents[i], Color.FromColorIndex(ColorMethod.ByAci, 1));
                     #endregion
                 }
             }
@@ -469,7 +469,7 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                 Application.DocumentManager.MdiActiveDocument.Editor.Regen();
                  
                 
-                double contant = ((double)ents.Count);
+                double labelCount = ents.Count;
                 double index = 0.0;
 
                 ObjectIdCollection onlyBoundingIdCollection = new ObjectIdCollection();
@@ -484,7 +484,7 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
 
                 for (int i = 0; i < ents.Count; i++)
                 {
-                    index = ((double)i) / contant;
+                    index = i / labelCount;
                     // The dialog bar receives the percentage of the labels done.
                     BoundaryPoly.index = (int)Math.Round(index * 100, 0);
                     #region OldCode
@@ -497,13 +497,13 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                     if (!currentDictionary.ContainsKey(currentHandleText) || currentDictionary[currentHandleText] == StatusPoly.Failed)
                     {
                         Point3d mid = PointTools.GetMidPoint(ents[i].GeometricExtents.MinPoint, ents[i].GeometricExtents.MaxPoint);
-                        Point2d upPoint = new Point2d(mid.X - RADIUS, mid.Y - (RADIUS / 2.0));
-                        Point2d lowPoint = new Point2d(mid.X + RADIUS, mid.Y + (RADIUS / 2.0));
+                        Point2d lowerLeft = new Point2d(mid.X - RADIUS, mid.Y - (RADIUS / 2.0));
+                        Point2d upperRight = new Point2d(mid.X + RADIUS, mid.Y + (RADIUS / 2.0));
                         // The view is zoomed around each label before tracing, apparently because
                         // TraceBoundary works on the geometry currently visible in the view. The
                         // window is 2 × RADIUS wide and RADIUS high around the midpoint, which is
                         // 100 × 50 with RADIUS = 50, and is then scaled by 1.5.
-                        Nameless.Libraries.HoukagoTeaTime.Yui.Zoom.ByWindow(new ZoomWindow(new Point2d(mid.X - RADIUS, mid.Y - (RADIUS / 2.0)), lowPoint), 1.5);
+                        Nameless.Libraries.HoukagoTeaTime.Yui.Zoom.ByWindow(new ZoomWindow(lowerLeft, upperRight), 1.5);
                         Color layerColor = new TransactionMoment<object, Color>(GetLayerColor, "Error al obtener el color de la capa").Run(BOUND_LAYER);
                         // GetLayerColor returns null when the layer is missing or locked; the
                         // outlines then fall back to ACI color 5.
@@ -655,7 +655,7 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
                     // Each stored item has the form "handle|status", where status is the integer
                     // value of StatusPoly, for example "2F4|1". An item with no '|' makes data[1]
                     // throw, and a status that fails to parse becomes 0.
-                    string[] data = ((string)item).Split('|');
+                    string[] data = item.Split('|');
        
                     int statusIndex;
                     int.TryParse(data[1],out statusIndex);

@@ -17,8 +17,7 @@ namespace LanvoTro.LANTANIA.Libraries.AutoCAD
         {
             foreach (var item in list)
             {
-                var text = item.TextHandle;
-                if (text.Value == key.Value) return item;
+                if (item.TextHandle.Value == key.Value) return item;
             }
             // No match, or an empty list, yields the default struct, so callers cannot tell a
             // missing label from one whose handles and status are all zero.
