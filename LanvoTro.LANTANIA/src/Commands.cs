@@ -60,7 +60,7 @@ namespace LanvoTro.LANTANIA
 
         /// <summary>
         /// Filtro que se utiliza para seleccion
-        /// de polilineas que represetan a las construcciones
+        /// de polilineas que representan a las construcciones
         /// </summary>
         private SelectionFilter FilterConstrucciones
         {
@@ -80,7 +80,7 @@ namespace LanvoTro.LANTANIA
 
         /// <summary>
         /// Filtro que se utiliza para seleccion
-        /// de polilineas que represetan a los lotes
+        /// de polilineas que representan a los lotes
         /// </summary>
         private SelectionFilter FilterLotesPolylines
         {
@@ -97,7 +97,7 @@ namespace LanvoTro.LANTANIA
         }
         /// <summary>
         /// Filtro que se utiliza para seleccion
-        /// de polilineas que represetan a las manzanas
+        /// de polilineas que representan a las manzanas
         /// </summary>
         private SelectionFilter FilterManzanasPolylines
         {
@@ -164,7 +164,6 @@ namespace LanvoTro.LANTANIA
                     plobjId = outputPl.ObjectId;
                     string textoCUV = "";
                     string textoLOTE = "";
-                    Database db = DWG.Database;
 
                     SelectionFilter filter = new SelectionFilter(new TypedValue[]
                     {
@@ -248,7 +247,6 @@ namespace LanvoTro.LANTANIA
                     plobjId = outputPl.ObjectId;
                     string textoCUV = "";
                     string textoLOTE = "";
-                    Database db = DWG.Database;
 
                     SelectionFilter filter = new SelectionFilter(new TypedValue[]
                     {
@@ -450,10 +448,10 @@ namespace LanvoTro.LANTANIA
             {
                 int cnt = 0;
 
-                foreach (Entity loteSelEntitie in loteSelEntities)
+                foreach (Entity loteSelEntity in loteSelEntities)
                 {
 
-                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntitie);
+                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntity);
                     string layerName_manz = LAYER_MANZANAS;
                     string driverLayerName_manz = LAYER_NUM_MANZANAS;
                     string fieldName_manz = "NUM_MANZANA";
@@ -501,15 +499,15 @@ namespace LanvoTro.LANTANIA
                 // exception escapes the loop, the restore and the view reset do not run.
                 ManejoCapas(LAYER_NUM_MANZANAS, LAYER_MANZANAS, state, out listOfFreezeLayers);
                 ed.Regen();
-                foreach (Entity loteSelEntitie in loteSelEntities)
+                foreach (Entity loteSelEntity in loteSelEntities)
                 {
-                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntitie);
+                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntity);
                     string layerName_manz = LAYER_MANZANAS;
                     string driverLayerName_manz = LAYER_NUM_MANZANAS;
                     string fieldName_manz = "NUM_MANZANA";
 
-                    Point2d loteMinPoint = PointTools.Point3Dto2D(loteSelEntitie.GeometricExtents.MinPoint);
-                    Point2d loteMaxPoint = PointTools.Point3Dto2D(loteSelEntitie.GeometricExtents.MaxPoint);
+                    Point2d loteMinPoint = PointTools.Point3Dto2D(loteSelEntity.GeometricExtents.MinPoint);
+                    Point2d loteMaxPoint = PointTools.Point3Dto2D(loteSelEntity.GeometricExtents.MaxPoint);
                     // Zooms to the outline's extents. The selection inside ProcesaPolilineaSimple
                     // works only on what is visible on screen.
                     Zoom.ByWindow(new ZoomWindow(loteMinPoint, loteMaxPoint), 2);
@@ -556,9 +554,9 @@ namespace LanvoTro.LANTANIA
                                             mapUtil.ErrorMsg);
                                     }
                                 }
-                                else if (ent is Hatch hatchput)
+                                else if (ent is Hatch hatch)
                                 {
-                                    collectionFinal.Add(hatchput.ObjectId);
+                                    collectionFinal.Add(hatch.ObjectId);
                                 }
                                 index++;
                             }
@@ -598,10 +596,10 @@ namespace LanvoTro.LANTANIA
             {
                 int cnt = 0;
 
-                foreach (Entity loteSelEntitie in loteSelEntities)
+                foreach (Entity loteSelEntity in loteSelEntities)
                 {
 
-                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntitie);
+                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntity);
                     string layerName_manz = LAYER_LOTES;
                     string driverLayerName_manz = LAYER_NUM_LOTES;
                     string fieldName_manz = "NUM_LOTE";
@@ -645,9 +643,9 @@ namespace LanvoTro.LANTANIA
 
                 ManejoCapas(LAYER_NUM_LOTES, LAYER_LOTES, state, out listOfFreezeLayers);
                 ed.Regen();
-                foreach (Entity loteSelEntitie in loteSelEntities)
+                foreach (Entity loteSelEntity in loteSelEntities)
                 {
-                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntitie);
+                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntity);
                     string layerName_manz = LAYER_LOTES;
                     string driverLayerName_manz = LAYER_NUM_LOTES;
                     string fieldName_manz = "NUM_LOTE";
@@ -659,8 +657,8 @@ namespace LanvoTro.LANTANIA
                     ClockwiseDirection initialDir = Tools2D.CheckClockwiseDirection(lotePol);
                     if (initialDir == ClockwiseDirection.Clockwise) ConvertGeometry.FlipPolyline(lotePol, lotePol.Closed);
 
-                    Point2d loteMinPoint = PointTools.Point3Dto2D(loteSelEntitie.GeometricExtents.MinPoint);
-                    Point2d loteMaxPoint = PointTools.Point3Dto2D(loteSelEntitie.GeometricExtents.MaxPoint);
+                    Point2d loteMinPoint = PointTools.Point3Dto2D(loteSelEntity.GeometricExtents.MinPoint);
+                    Point2d loteMaxPoint = PointTools.Point3Dto2D(loteSelEntity.GeometricExtents.MaxPoint);
                     // A factor of 2.5 gives more margin around lots than the factor of 2 used for
                     // blocks.
                     Zoom.ByWindow(new ZoomWindow(loteMinPoint, loteMaxPoint), 2.5);
@@ -711,9 +709,9 @@ namespace LanvoTro.LANTANIA
                                                 mapUtil.ErrorMsg);
                                         }
                                     }
-                                    else if (ent is Hatch hatchput)
+                                    else if (ent is Hatch hatch)
                                     {
-                                        collectionFinal.Add(hatchput.ObjectId);
+                                        collectionFinal.Add(hatch.ObjectId);
 
                                     }
                                     index++;
@@ -787,9 +785,9 @@ namespace LanvoTro.LANTANIA
 
                 ManejoCapas_VV(LAYER_NUM_LOTES, LAYER_LOTES, state, out listOfFreezeLayers);
                 ed.Regen();
-                foreach (Entity loteSelEntitie in loteSelEntities)
+                foreach (Entity loteSelEntity in loteSelEntities)
                 {
-                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntitie);
+                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntity);
                     string layerName_manz = LAYER_LOTES;
                     string driverLayerName_manz = LAYER_NUM_LOTES;
                     string fieldName_manz = "NUM_LOTE";
@@ -798,8 +796,8 @@ namespace LanvoTro.LANTANIA
                     ClockwiseDirection initialDir = Tools2D.CheckClockwiseDirection(lotePol);
                     if (initialDir == ClockwiseDirection.Clockwise) ConvertGeometry.FlipPolyline(lotePol, lotePol.Closed);
 
-                    Point2d loteMinPoint = PointTools.Point3Dto2D(loteSelEntitie.GeometricExtents.MinPoint);
-                    Point2d loteMaxPoint = PointTools.Point3Dto2D(loteSelEntitie.GeometricExtents.MaxPoint);
+                    Point2d loteMinPoint = PointTools.Point3Dto2D(loteSelEntity.GeometricExtents.MinPoint);
+                    Point2d loteMaxPoint = PointTools.Point3Dto2D(loteSelEntity.GeometricExtents.MaxPoint);
                     Zoom.ByWindow(new ZoomWindow(loteMinPoint, loteMaxPoint), 2.5);
 
                     string resultNumbMan = ProcesaPolilineaSimple(lotePol, layerName_manz, driverLayerName_manz, fieldName_manz, 1, true);
@@ -873,7 +871,6 @@ namespace LanvoTro.LANTANIA
         [CommandMethod("ACTUALIZA_LOTE")]
         public void ActualizaLOTE()
         {
-            Editor ed = DWG.Editor;
             // Results go to the lot result layer. Each selected lot is processed on its own, with
             // no layer freezing or zooming, so only what is visible in the current view is
             // considered.
@@ -883,9 +880,9 @@ namespace LanvoTro.LANTANIA
             if (Selector.Entities("Selecciona los elementos de la capa " + LAYER_LOTES +
                 " para actualizar sus datos", FilterLotesPolylines, out List<Entity> loteSelEntities))
             {
-                foreach (Entity loteSelEntitie in loteSelEntities)
+                foreach (Entity loteSelEntity in loteSelEntities)
                 {
-                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntitie);
+                    Polyline lotePol = Caster.Cast<Polyline>(loteSelEntity);
                     string layerName_lote = LAYER_LOTES;
                     string driverLayerName_lote = LAYER_NUM_LOTES;
                     string fieldName_lote = "NUM_LOTE";
@@ -910,10 +907,10 @@ namespace LanvoTro.LANTANIA
             if (Selector.Entities(FilterConstrucciones, out List<Entity> viviendaSelEntities))
             {
                 
-                foreach (Entity viviendaSelEntitie in viviendaSelEntities)
+                foreach (Entity viviendaSelEntity in viviendaSelEntities)
                 {
                     
-                    Polyline viviendaPol = Caster.Cast<Polyline>(viviendaSelEntitie);
+                    Polyline viviendaPol = Caster.Cast<Polyline>(viviendaSelEntity);
                     ProcesaPolilinea(viviendaPol);
                 }
 
@@ -947,19 +944,19 @@ namespace LanvoTro.LANTANIA
 
                 ManejoCapas(LAYER_CUVS, LAYER_CONSTRUCCIONES, state, out listOfFreezeLayers);
                 ed.Regen();
-                foreach (Entity viviendaSelEntitie in pvSelEntities)
+                foreach (Entity viviendaSelEntity in pvSelEntities)
                 {
                     cntAll++;
-                    Polyline viviendaPol = Caster.Cast<Polyline>(viviendaSelEntitie);
+                    Polyline viviendaPol = Caster.Cast<Polyline>(viviendaSelEntity);
                     ConvertGeometry.EditPolyline(viviendaPol, true, 0.05, 5);
                     ClockwiseDirection initialDir = Tools2D.CheckClockwiseDirection(viviendaPol);
                     if (initialDir == ClockwiseDirection.Clockwise) ConvertGeometry.FlipPolyline(viviendaPol, viviendaPol.Closed);
 
-                    Point2d loteMinPoint = PointTools.Point3Dto2D(viviendaSelEntitie.GeometricExtents.MinPoint);
-                    Point2d loteMaxPoint = PointTools.Point3Dto2D(viviendaSelEntitie.GeometricExtents.MaxPoint);
+                    Point2d viviendaMinPoint = PointTools.Point3Dto2D(viviendaSelEntity.GeometricExtents.MinPoint);
+                    Point2d viviendaMaxPoint = PointTools.Point3Dto2D(viviendaSelEntity.GeometricExtents.MaxPoint);
                     // The zoom margin of 3 is wider than the one used for lots (2.5) and blocks
                     // (2).
-                    Zoom.ByWindow(new ZoomWindow(loteMinPoint, loteMaxPoint), 3);
+                    Zoom.ByWindow(new ZoomWindow(viviendaMinPoint, viviendaMaxPoint), 3);
 
                     if (ProcesaPolilinea(viviendaPol))
                         cntOk++;
@@ -1025,17 +1022,17 @@ namespace LanvoTro.LANTANIA
                 ManejoCapas_VV(LAYER_CUVS, LAYER_CONSTRUCCIONES, state, out listOfFreezeLayers);
 
                 ed.Regen();
-                foreach (Entity viviendaSelEntitie in pvSelEntities)
+                foreach (Entity viviendaSelEntity in pvSelEntities)
                 {
                     cntAll++;
-                    Polyline viviendaPol = Caster.Cast<Polyline>(viviendaSelEntitie);
+                    Polyline viviendaPol = Caster.Cast<Polyline>(viviendaSelEntity);
                     ConvertGeometry.EditPolyline(viviendaPol, true, 0.05, 5);
                     ClockwiseDirection initialDir = Tools2D.CheckClockwiseDirection(viviendaPol);
                     if (initialDir == ClockwiseDirection.Clockwise) ConvertGeometry.FlipPolyline(viviendaPol, viviendaPol.Closed);
 
-                    Point2d loteMinPoint = PointTools.Point3Dto2D(viviendaSelEntitie.GeometricExtents.MinPoint);
-                    Point2d loteMaxPoint = PointTools.Point3Dto2D(viviendaSelEntitie.GeometricExtents.MaxPoint);
-                    Zoom.ByWindow(new ZoomWindow(loteMinPoint, loteMaxPoint), 3);
+                    Point2d viviendaMinPoint = PointTools.Point3Dto2D(viviendaSelEntity.GeometricExtents.MinPoint);
+                    Point2d viviendaMaxPoint = PointTools.Point3Dto2D(viviendaSelEntity.GeometricExtents.MaxPoint);
+                    Zoom.ByWindow(new ZoomWindow(viviendaMinPoint, viviendaMaxPoint), 3);
 
                     if (ProcesaPolilinea(viviendaPol))
                         cntOk++;
