@@ -359,8 +359,8 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
         /// <summary>
         /// Extracts the X data.
         /// </summary>
-        /// <param name="enityId">The enity id.</param>
-        public static List<object> ExtractXData(ObjectId enityId)
+        /// <param name="entityId">The entity id.</param>
+        public static List<object> ExtractXData(ObjectId entityId)
         {
             List<object> result = new List<object>();
 
@@ -369,7 +369,7 @@ namespace Nameless.Libraries.HoukagoTeaTime.MugiChan
                 TransactionMoment<ObjectId, List<object>> extractXDataTpValuesMoment = new TransactionMoment<ObjectId, List<object>>(ExtractXDataTpValuesTransactionMoment, Errors.ErrorReadingXData);
 
                 // The returned list begins with the application name entry, when XData exists.
-                result = extractXDataTpValuesMoment.Run(enityId);
+                result = extractXDataTpValuesMoment.Run(entityId);
             }
             catch (RomioException error)
             {

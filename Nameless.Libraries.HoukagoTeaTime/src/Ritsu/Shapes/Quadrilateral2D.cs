@@ -151,7 +151,7 @@ public class Quadrilateral2D : Geometry2D {
         midCD = PointTools.GetMidPoint(ptC, ptD);
 
         //// Setting inner diagonals lenght.
-        var daig = midAC.GetDistanceTo(midBD);
+        var diag1 = midAC.GetDistanceTo(midBD);
         // Joins the midpoints of the other pair of opposite sides, AB and CD; for an axis-aligned
         // rectangle these two lengths equal the side lengths.
         var diag2 = midAB.GetDistanceTo(midCD);
@@ -170,17 +170,17 @@ public class Quadrilateral2D : Geometry2D {
         List<Double> buffer = new List<Double>();
 
         //// Setting curve width.
-        if (daig > diag2) {
+        if (diag1 > diag2) {
             // Width is the smaller of the two midpoint spans, e.g. spans of 4 and 10 give a width
             // of 4.
             Width = diag2;
         }
         else {
-            Width = daig;
+            Width = diag1;
         }
 
         //// Setting curve length.
-        buffer.Add(daig);
+        buffer.Add(diag1);
         buffer.Add(diag2);
         buffer.Add(ab);
         buffer.Add(ac);
@@ -230,7 +230,7 @@ public class Quadrilateral2D : Geometry2D {
         midCD = PointTools.GetMidPoint(ptC, ptD);
 
         //// Setting inner diagonals lenght.
-        var daig = midAC.GetDistanceTo(midBD);
+        var diag1 = midAC.GetDistanceTo(midBD);
         var diag2 = midAB.GetDistanceTo(midCD);
 
         //// Setting distances between points.
@@ -245,15 +245,15 @@ public class Quadrilateral2D : Geometry2D {
         List<Double> buffer = new List<Double>();
 
         //// Setting curve width.
-        if (daig > diag2) {
+        if (diag1 > diag2) {
             Width = diag2;
         }
         else {
-            Width = daig;
+            Width = diag1;
         }
 
         //// Setting curve length.
-        buffer.Add(daig);
+        buffer.Add(diag1);
         buffer.Add(diag2);
         buffer.Add(ab);
         buffer.Add(ac);

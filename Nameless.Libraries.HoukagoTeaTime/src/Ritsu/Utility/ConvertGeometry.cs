@@ -20,15 +20,15 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
         /// </summary>
         public static void FlipPolyline(Polyline pl, bool closed = true)
         {
-            var __flip = new TransactionMoment<object, Nothingness>(FlipPolylineTransactionMoment, Errors.CanNotFlipPl);
-            __flip.Run(pl, closed);
+            var flipMoment = new TransactionMoment<object, Nothingness>(FlipPolylineTransactionMoment, Errors.CanNotFlipPl);
+            flipMoment.Run(pl, closed);
         }
 
 
         public static void EditPolyline(Polyline pl, bool closed = true, double percentOfTolerance = 0.05, int arcSegments = 5)
         {
-            var __flip = new TransactionMoment<object, Nothingness>(EditPolylineTransactionMoment, Errors.CanNotFlipPl);
-            __flip.Run(pl, closed, percentOfTolerance, arcSegments);
+            var editMoment = new TransactionMoment<object, Nothingness>(EditPolylineTransactionMoment, Errors.CanNotFlipPl);
+            editMoment.Run(pl, closed, percentOfTolerance, arcSegments);
         }
 
 

@@ -371,11 +371,10 @@ namespace Nameless.Libraries.HoukagoTeaTime.Ritsu.Utility
         {
             // The region is pushed out to a very thin solid so its MassProperties can supply a
             // centroid. The height is tiny, so the centroid sits very close to the region's plane.
-            using (var solidTemporairo = new Solid3d())
+            using (var temporarySolid = new Solid3d())
             {
-                solidTemporairo.Extrude(reg, 0.00001, 0);
-                var pontoCentroid = solidTemporairo.MassProperties.Centroid;
-                return pontoCentroid;
+                temporarySolid.Extrude(reg, 0.00001, 0);
+                return temporarySolid.MassProperties.Centroid;
             }
         }
         
