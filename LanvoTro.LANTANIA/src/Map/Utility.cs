@@ -76,13 +76,13 @@ namespace LanvoTro.LANTANIA.Map
                         switch (mVal.Type)
                         {
                             case DataType.Integer:
-                                value = Convert.ToInt32(mVal.Int32Value);
+                                value = mVal.Int32Value;
                                 break;
                             case DataType.Character:
-                                value = Convert.ToString(mVal.StrValue);
+                                value = mVal.StrValue;
                                 break;
                             case DataType.Real:
-                                value = Convert.ToDouble(mVal.DoubleValue);
+                                value = mVal.DoubleValue;
                                 break;
                             case DataType.Point:
                                 Point3d pt = mVal.Point;
